@@ -69,7 +69,7 @@ namespace Generar_XML_de_Nomina
             estatusError = false;
             if (cbEmpresas.SelectedIndex > -1)
             {
-                DataRow[] drConfigEmpresa = dtConfigEmpresa.Select("EMIRFC = "+ cbEmpresas.SelectedValue.ToString());
+                DataRow[] drConfigEmpresa = dtConfigEmpresa.Select("EMIRFC = '"+ cbEmpresas.SelectedValue.ToString() + "'");
                 if (drConfigEmpresa.Length > 0)
                 {
                     rutaRecibosTimbrado = drConfigEmpresa[0]["CODRUTARECIBOSTIMBRADO"].ToString();
@@ -91,7 +91,7 @@ namespace Generar_XML_de_Nomina
                 DataRow[] drSelect = dtRecibosNomina.Select("cheque = 1");
                 if (drSelect.Length > 0)
                 {
-                    DataRow[] drConfigEmpresa = dtConfigEmpresa.Select("EMIRFC = " + cbEmpresas.SelectedValue.ToString());
+                    DataRow[] drConfigEmpresa = dtConfigEmpresa.Select("EMIRFC = '" + cbEmpresas.SelectedValue.ToString() + "'");
                     if (drConfigEmpresa.Length > 0)
                     {
                         correoEmpresa = drConfigEmpresa[0]["CODCORREO"].ToString();

@@ -230,7 +230,7 @@ namespace Generar_XML_de_Nomina.Clases
         private bool setInsertQuery(string recibeTabla, string recibeCampos, string recibeContenido, SqlConnection recibeConexion)
         {
             estatusError = false;
-            string query = " insert into " + recibeTabla + " (" + recibeCampos + ") values " + recibeContenido;
+            string query = " insert into [" + recibeTabla.Trim() + "] (" + recibeCampos.Trim().Replace(Environment.NewLine, ",") + ") values " + recibeContenido;
 
             try
             {
@@ -402,7 +402,7 @@ namespace Generar_XML_de_Nomina.Clases
         {
             DataTable dt = new DataTable();
 
-            string query = "select " + recibeCampos + " from " + recibeTabla + " where " + recibeWhere;
+            string query = "select " + recibeCampos + " from " + recibeTabla + (recibeWhere.Trim().Length == 0 || recibeWhere.TrimStart().StartsWith("WHERE", StringComparison.OrdinalIgnoreCase) ? " " : " where ") + recibeWhere;
 
             try
             {

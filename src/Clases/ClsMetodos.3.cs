@@ -20,7 +20,7 @@ namespace Generar_XML_de_Nomina.Clases
                 if (servidor.Trim().Length > 0 && usuario.Trim().Length > 0 && password.Trim().Length > 0)
                 {
 
-                    con = SELECT_ConexionSQL(password, usuario, "master", servidor);
+                    con = SELECT_ConexionSQL(password, usuario, base_datos, servidor);
 
                     if (con != null && con.State == ConnectionState.Open)
                     {

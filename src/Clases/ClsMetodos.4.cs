@@ -346,14 +346,14 @@ namespace Generar_XML_de_Nomina.Clases
                     con = this.SELECT_ConexionSQL(password, usuario, base_datos, servidor);
                     if (con != null && con.State == ConnectionState.Open)
                     {
-                        campos.AppendLine("c1 AS Concepto ");
-                        campos.AppendLine("c3 AS Cantidad ");
-                        campos.AppendLine("c4 AS Total ");
-                        campos.AppendLine("c5 AS Gravable ");
+                        campos.AppendLine("c1 AS Concepto, ");
+                        campos.AppendLine("c3 AS Cantidad, ");
+                        campos.AppendLine("c4 AS Total, ");
+                        campos.AppendLine("c5 AS Gravable, ");
                         campos.AppendLine(StringResources.Strings.qZdWvqGMnV(42408));
                         campos.AppendLine(StringResources.Strings.qZdWvqGMnV(47300));
                         campos.AppendLine(StringResources.Strings.qZdWvqGMnV(47474));
-                        campos.AppendLine("(SELECT SUM(CAST(c4 AS float)) AS Total FROM BASE_INFOEXCEL WHERE c1 <> 'Descripcion' AND c1 <> ' ' AND c5 = 0 AND c1 NOT IN (SELECT c3 FROM BASE_INFOEXCEL WHERE c2 = 'Total'))TotalBruto ");
+                        campos.AppendLine("(SELECT SUM(CAST(c4 AS float)) AS Total FROM BASE_INFOEXCEL WHERE c1 <> 'Descripcion' AND c1 <> ' ' AND c5 = 0 AND c1 NOT IN (SELECT c3 FROM BASE_INFOEXCEL WHERE c2 = 'Total'))TotalBruto, ");
                         campos.AppendLine("(SELECT SUM(CAST(c4 AS float)) AS Total FROM BASE_INFOEXCEL WHERE c1 <> 'Descripcion' AND c1 <> ' ' AND c5 = 1 AND c1 in (SELECT c3 FROM BASE_INFOEXCEL WHERE c2 = 'Total'))TotalNeto");
 
                         tabla.AppendLine("BASE_INFOEXCEL WHERE c1 <> 'Descripcion' AND c1 <> ' ' AND c1 NOT IN (SELECT c3 FROM BASE_INFOEXCEL WHERE c2 = 'Total')");
@@ -454,7 +454,7 @@ namespace Generar_XML_de_Nomina.Clases
 
                         tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(48576));
 
-                        where.AppendLine("AND c5 = 1 AND c1 IN (SELECT c3 FROM BASE_INFOEXCEL WHERE c2 = 'Total') ");
+                        where.AppendLine("c5 = 1 AND c1 IN (SELECT c3 FROM BASE_INFOEXCEL WHERE c2 = 'Total') ");
                         where.AppendLine(StringResources.Strings.qZdWvqGMnV(48618));
 
                         deduccionesEmpleados = this.getSelectQueryString(tabla.ToString(), campos.ToString(), where.ToString(), con);

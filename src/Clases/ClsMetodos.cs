@@ -310,8 +310,8 @@ namespace Generar_XML_de_Nomina.Clases
                     }));
 
                     doc = new XmlDocument();
-                    XmlNodeList lista = doc.SelectNodes("//cfdi:Comprobante");
-                    doc.Load(rutaRecibosTimbrado + @"\" + Recibo);
+                    doc.Load(rutaRecibosTimbrado + @"\" + Recibo.Name);
+                    XmlNodeList lista = doc.SelectNodes("/*[local-name()='Comprobante']");
 
                     foreach (XmlNode nodo in lista)
                     {
@@ -358,7 +358,7 @@ namespace Generar_XML_de_Nomina.Clases
                     }
                     query.Clear();
 
-                    query.AppendLine("SELECT IDRECIBO,NOMBRE_RECIBO,NO_CONTRATO,RFC,CORREO,(XML_NOMINA+'.xml') AS XML_NOMINA,(PDF_COMPLETO+'.pdf') AS PDF_COMPLETO,");
+                    query.AppendLine("SELECT 0 AS cheque,IDRECIBO,NOMBRE_RECIBO AS nombre,NO_CONTRATO,RFC,CORREO,XML_NOMINA,PDF_COMPLETO,");
                     query.AppendLine("CONVERT(VARCHAR(10),FECHA_INICIO_RELACION_LABORAL,105) AS FECHADESDE,NOMBRE_SOCIEDAD,RFC,CURP,SALARIO_DIARIO_F");
                     query.AppendLine("FROM BITACORA_GENERACION_NOMINA WITH (NOLOCK)");
                     query.AppendLine("WHERE FECHA_INICIO_RELACION_LABORAL IN('18-03-2021','15-6-2019') AND NOMBRE_SOCIEDAD IN('QUICK WAY','TEST CENTRAL FS','SELVERIO')");
@@ -505,23 +505,23 @@ namespace Generar_XML_de_Nomina.Clases
                     con = SELECT_ConexionSQL(password, usuario, base_datos, servidor);
                     if (con != null && con.State == ConnectionState.Open)
                     {
-                        query.AppendLine("" + EscaparSql(IDEmpresa) + "')");
-                        query.AppendLine("");
-                        query.AppendLine("");
-                        query.AppendLine("");
-                        query.AppendLine("");
-                        query.AppendLine("");
-                        query.AppendLine("" + EscaparSql(IDEmpresa) + "");
-                        query.AppendLine("" + EscaparSql(Empresa) + "");
-                        query.AppendLine("" + EscaparSql(rutaRecibosTimbrado) + "");
-                        query.AppendLine("" + EscaparSql(correo) + "')");
-                        query.AppendLine("");
-                        query.AppendLine("");
-                        query.AppendLine("" + EscaparSql(Empresa) + "");
-                        query.AppendLine("" + EscaparSql(rutaRecibosTimbrado) + "");
-                        query.AppendLine("" + EscaparSql(correo) + "'");
-                        query.AppendLine("");
-                        query.AppendLine("" + EscaparSql(IDEmpresa) + "");
+                        query.AppendLine("IF NOT EXISTS(SELECT * FROM EMPRESA_CONFIGURACION WITH (NOLOCK) WHERE IDEMPRESA = '" + EscaparSql(IDEmpresa) + "')");
+                        query.AppendLine("BEGIN");
+                        query.AppendLine("INSERT INTO EMPRESA_CONFIGURACION");
+                        query.AppendLine("(IDEMPRESA,");
+                        query.AppendLine("NMEMPRESA,CODRUTARECIBOSTIMBRADO,CODCORREO)");
+                        query.AppendLine("VALUES(");
+                        query.AppendLine("'" + EscaparSql(IDEmpresa) + "',");
+                        query.AppendLine("'" + EscaparSql(Empresa) + "',");
+                        query.AppendLine("'" + EscaparSql(rutaRecibosTimbrado) + "',");
+                        query.AppendLine("'" + EscaparSql(correo) + "')");
+                        query.AppendLine("END");
+                        query.AppendLine("ELSE UPDATE EMPRESA_CONFIGURACION SET");
+                        query.AppendLine("NMEMPRESA = '" + EscaparSql(Empresa) + "',");
+                        query.AppendLine("CODRUTARECIBOSTIMBRADO = '" + EscaparSql(rutaRecibosTimbrado) + "',");
+                        query.AppendLine("CODCORREO = '" + EscaparSql(correo) + "'");
+                        query.AppendLine("WHERE");
+                        query.AppendLine("IDEMPRESA = '" + EscaparSql(IDEmpresa) + "'");
                         setInsertQuery(query.ToString(), con);
                     }
                     else
