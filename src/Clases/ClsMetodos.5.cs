@@ -31,15 +31,13 @@ namespace Generar_XML_de_Nomina.Clases
                     {
                         if (con.State == ConnectionState.Open)
                         {
-                            campos.AppendLine("A.noContratoA,A.PtuA,A.BaseGravadaA,A.CantidadAAplicarPerA,");
-                            campos.AppendLine("A.ex_dias,A.ex_importesa,A.EX_IMPORTE_GRAVADOA,A.EX_IMPORTE_EXENTOA");
-                            campos.AppendLine("INTO #dt_RPTPER");
-                            campos.AppendLine("FROM rp_hist_movtos_tb as A");
-                            campos.AppendLine("LEFT JOIN imss_trabajador_tb as B on A.folio_imss = B.folio_imss");
-                            campos.AppendLine("LEFT JOIN imss_emp_movtos_tb as C on C.FolioImss = B.folio_imss");
-                            tabla.AppendLine("#dt_RPTPER");
+                            campos.AppendLine("A.Curp,A.NoEmpleado,A.NoEmpleado AS idEmpleadoXML,A.NoEmpleado AS Comentario3,");
+                            campos.AppendLine("C.TipoPercepcion,C.Clave,C.Concepto,C.ImporteGravado,C.ImporteExento,C.ImporteExento AS ImporteExcento");
+                            tabla.AppendLine("rp_hist_movtos_tb as A");
+                            tabla.AppendLine("LEFT JOIN imss_trabajador_tb as B on A.folio_imss = B.folio_imss");
+                            tabla.AppendLine("LEFT JOIN imss_emp_movtos_tb as C on C.FolioImss = B.folio_imss");
                             where.AppendLine(" ");
-                            where.AppendLine("WHERE A.claveperiodicidadpagperA = '02'");
+                            where.AppendLine("WHERE C.TipoPercepcion <> ''");
                             dtRecibosXMLPercepciones = getSelectQueryDataTable(tabla.ToString(), campos.ToString(), where.ToString(), con);
                         }
                         else
@@ -91,15 +89,13 @@ namespace Generar_XML_de_Nomina.Clases
                     {
                         if (con.State == ConnectionState.Open)
                         {
-                            campos.AppendLine("A.noContratoA,A.ISPTA,");
-                            campos.AppendLine("A.MA_INFONAVITA,A.MA_FOVISSSTEA,A.MA_PENSIONALIMENTICIAA");
-                            campos.AppendLine("INTO #dt_RPTDED");
-                            campos.AppendLine("FROM rp_hist_movtos_tb as A");
-                            campos.AppendLine("LEFT JOIN imss_trabajador_tb as B on A.folio_imss = B.folio_imss");
-                            campos.AppendLine("LEFT JOIN imss_emp_movtos_tb as C on C.FolioImss = B.folio_imss");
-                            tabla.AppendLine("#dt_RPTDED");
+                            campos.AppendLine("A.Curp,A.NoEmpleado,A.NoEmpleado AS idEmpleadoXML,A.NoEmpleado AS Comentario3,");
+                            campos.AppendLine("C.TipoDeduccion,C.Clave,C.Concepto,C.Importe,C.Importe AS Total");
+                            tabla.AppendLine("rp_hist_movtos_tb as A");
+                            tabla.AppendLine("LEFT JOIN imss_trabajador_tb as B on A.folio_imss = B.folio_imss");
+                            tabla.AppendLine("LEFT JOIN imss_emp_movtos_tb as C on C.FolioImss = B.folio_imss");
                             where.AppendLine(" ");
-                            where.AppendLine("WHERE A.claveperiodicidadpagperA = '02'");
+                            where.AppendLine("WHERE C.TipoDeduccion <> ''");
 
                             dtRecibosXMLDeducciones = getSelectQueryDataTable(tabla.ToString(), campos.ToString(), where.ToString(), con);
                         }
@@ -153,13 +149,12 @@ namespace Generar_XML_de_Nomina.Clases
                     {
                         if (con.State == ConnectionState.Open)
                         {
-                            campos.AppendLine("A.noContratoA,");
-                            campos.AppendLine("A.pensionalimenticiaa,A.pensionalimenticiaextraordinariaa,A.pensionalimenticiasept4a,A.pensionalimenticiasept5a,A.pensionalimenticiasept6a,A.pensionalimenticiasept7a");
-                            campos.AppendLine("INTO #Extras");
-                            campos.AppendLine("FROM rp_hist_movtos_tb as A");
-                            campos.AppendLine("LEFT JOIN imss_trabajador_tb as B on A.folio_imss = B.folio_imss");
-                            campos.AppendLine("LEFT JOIN imss_emp_movtos_tb as C on C.FolioImss = B.folio_imss");
-                            tabla.AppendLine("#Extras");
+                            campos.AppendLine("A.Curp,A.NoEmpleado,");
+                            campos.AppendLine("C.Dias,C.TipoHoras,C.HorasExtra,C.ImportePagado");
+                            tabla.AppendLine("rp_hist_movtos_tb as A");
+                            tabla.AppendLine("LEFT JOIN imss_trabajador_tb as B on A.folio_imss = B.folio_imss");
+                            tabla.AppendLine("LEFT JOIN imss_emp_movtos_tb as C on C.FolioImss = B.folio_imss");
+                            where.AppendLine("WHERE C.TipoHoras <> ''");
 
                             dtRecibosXMLPensionados = getSelectQueryDataTable(tabla.ToString(), campos.ToString(), where.ToString(), con);
                             dtRecibosXMLHorasExtra = dtRecibosXMLPensionados;
@@ -213,13 +208,11 @@ namespace Generar_XML_de_Nomina.Clases
                     {
                         if (con.State == ConnectionState.Open)
                         {
-                            campos.AppendLine("A.noContratoA, ");
-                            campos.AppendLine("A.fechapagopension_A,A.tipoCuota_A,A.extravejezA,A.pensionalimenticiaa");
-                            campos.AppendLine("INTO #Extras");
-                            campos.AppendLine("FROM rp_hist_movtos_tb as A");
-                            campos.AppendLine("LEFT JOIN imss_trabajador_tb as B on A.folio_imss = B.folio_imss");
-                            campos.AppendLine("LEFT JOIN imss_emp_movtos_tb as C on C.FolioImss = B.folio_imss");
-                            tabla.AppendLine("#Extras");
+                            campos.AppendLine("A.Curp,A.NoEmpleado, ");
+                            campos.AppendLine("B.TotalParcialidad,B.MontoDiario,B.IngresoAcumulable,B.IngresoNoAcumulable");
+                            tabla.AppendLine("rp_hist_movtos_tb as A");
+                            tabla.AppendLine("LEFT JOIN imss_trabajador_tb as B on A.folio_imss = B.folio_imss");
+                            tabla.AppendLine("LEFT JOIN imss_emp_movtos_tb as C on C.FolioImss = B.folio_imss");
 
                             dtRecibosXMLPensionados = getSelectQueryDataTable(tabla.ToString(), campos.ToString(), where.ToString(), con);
                         }
@@ -275,15 +268,14 @@ namespace Generar_XML_de_Nomina.Clases
                         if (con.State == ConnectionState.Open)
                         {
                             campos.AppendLine("id_bitacora,fecha,mensaje_error");
-                            campos.AppendLine("INTO bitacora_errores_tb");
-                            tabla.AppendLine("#dt_Bitacora_Errores");
+                            tabla.AppendLine("bitacora_errores_tb");
 
                             foreach (DataRow dr in dtErroresBitacora.Rows)
                             {
                                 noContrato += 1;
                                 if (noContrato <= 900)
                                 {
-                                    query.AppendLine(string.Format("SELECT '{0}','{1}','{2}'",
+                                    query.AppendLine(string.Format("INSERT INTO " + tabla.ToString().Trim() + " (" + campos.ToString().Trim() + ") SELECT '{0}','{1}','{2}'",
                                         Convert.ToString(dr["id_bitacora"]).Replace("'", "''"),
                                         Convert.ToString(dr["fecha"]).Replace("'", "''"),
                                         Convert.ToString(dr["mensaje_error"]).Replace("'", "''")));

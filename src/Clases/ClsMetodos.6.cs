@@ -25,7 +25,6 @@ namespace Generar_XML_de_Nomina.Clases
             string tipoDeduccionISR = "";
             dtErrores = new DataTable();
             this.Tabla_dtErrores();
-            objini = new ClsAdministradorINI(Path.GetDirectoryName(Application.ExecutablePath) + @"\Configuracion.ini");
             try
             {
                 lblProceso.Invoke((MethodInvoker)delegate { lblProceso.Text = "  PROCESANDO..."; });
@@ -33,6 +32,7 @@ namespace Generar_XML_de_Nomina.Clases
                 SELECT_ReciboXMLPercepciones();
                 SELECT_ReciboXMLDeducciones();
                 SELECT_ReciboXMLHorasExtras();
+                objini = new ClsAdministradorINI(Path.GetDirectoryName(Application.ExecutablePath) + @"\Configuracion.ini");
                 /***** COPY ARCHIVOS BASE PARA EL MANEJO DEL XML *****/
                 string archivoEstructuraSAT_4_0 = Path.GetDirectoryName(Application.ExecutablePath) + @"\SAT_XSD\cfdv40.xml";
                 directorioExcel = objini.IniReadValue("directorios", "reporteGeneral");
@@ -89,7 +89,7 @@ namespace Generar_XML_de_Nomina.Clases
                     XmlNodeList Comprobante = archivoXML_4_0.SelectNodes("/*[local-name()='Comprobante']");
                     XmlNodeList Comprobante_Emisor = archivoXML_4_0.SelectNodes("/*/*[local-name()='Emisor']");
                     XmlNodeList Comprobante_Receptor = archivoXML_4_0.SelectNodes("/*/*[local-name()='Receptor']");
-                    XmlNodeList Comprobante_Conceptos = archivoXML_4_0.SelectNodes("/*/*[local-name()='Conceptos']");
+                    XmlNodeList Comprobante_Conceptos = archivoXML_4_0.SelectNodes("/*/*/*[local-name()='Concepto']");
                     XmlNodeList Comprobante_Impuestos = archivoXML_4_0.SelectNodes("/*/*[local-name()='Impuestos']");
                     XmlNodeList Comprobante_Complemento = archivoXML_4_0.SelectNodes("/*/*[local-name()='Complemento']");
                     XmlNodeList Nomina = archivoXML_4_0.SelectNodes("/*/*/*[local-name()='Nomina']");

@@ -30,13 +30,12 @@ namespace Generar_XML_de_Nomina.Clases
 
             Tabla_dtErrores();
 
-            objini = new ClsAdministradorINI(Path.GetDirectoryName(Application.ExecutablePath) + StringResources.Strings.qZdWvqGMnV(49910));
-
             try
             {
                 SELECT_ReciboXML(StringResources.Strings.qZdWvqGMnV(5900), noEmpleado);
                 SELECT_ReciboXMLPercepciones();
                 SELECT_ReciboXMLDeducciones();
+                objini = new ClsAdministradorINI(Path.GetDirectoryName(Application.ExecutablePath) + StringResources.Strings.qZdWvqGMnV(49910));
 
                 var templateCFDI = Path.GetDirectoryName(Application.ExecutablePath) + StringResources.Strings.qZdWvqGMnV(56274);
                 

@@ -35,13 +35,12 @@ namespace Generar_XML_de_Nomina.Clases
             dtErrores = new DataTable();
             Tabla_dtErrores();
 
-            objini = new ClsAdministradorINI(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + @"\FilesApp\Configuration.ini");
-
             try
             {
                 SELECT_ReciboXML("Transfer DG_PRUEBAS", noEmpleado);
                 SELECT_ReciboXMLPercepciones();
                 SELECT_ReciboXMLDeducciones();
+                objini = new ClsAdministradorINI(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + @"\FilesApp\Configuration.ini");
 
                 string sourceFile = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + @"\XML\Nomina 3.3.xml";
                 string strRutaConsulta = objini.IniReadValue("PARAMETROS", "RfcRepoDG");
@@ -95,16 +94,16 @@ namespace Generar_XML_de_Nomina.Clases
                     doc = new XmlDocument();
                     doc.Load(@rutaArchivo);
 
-                    XmlNodeList Comprobante = doc.SelectNodes("/cfdi:Comprobante");
-                    XmlNodeList Emisor = doc.SelectNodes("/cfdi:Comprobante/cfdi:Emisor");
-                    XmlNodeList Receptor = doc.SelectNodes("/cfdi:Comprobante/cfdi:Receptor");
-                    XmlNodeList Conceptos = doc.SelectNodes("/cfdi:Comprobante/cfdi:Conceptos");
-                    XmlNodeList Otros = doc.SelectNodes("/cfdi:Comprobante/cfdi:Complemento/nomina12:Nomina");
+                    XmlNodeList Comprobante = doc.SelectNodes("/*[local-name()='Comprobante']");
+                    XmlNodeList Emisor = doc.SelectNodes("/*[local-name()='Comprobante']/*[name()='cfdi:Emisor']");
+                    XmlNodeList Receptor = doc.SelectNodes("/*[local-name()='Comprobante']/*[name()='cfdi:Receptor']");
+                    XmlNodeList Conceptos = doc.SelectNodes("/*[local-name()='Comprobante']/*[name()='cfdi:Conceptos']/*[name()='cfdi:Concepto']");
+                    XmlNodeList Otros = doc.SelectNodes("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']");
                     XmlNodeList datosExpedicion = doc.SelectNodes(StringResources.Strings.qZdWvqGMnV(50758));
-                    XmlNodeList emisorEntidadSNCF = doc.SelectNodes("/cfdi:Comprobante/cfdi:Complemento/nomina12:Nomina/nomina12:Emisor/nomina12:EntidadSNCF");
+                    XmlNodeList emisorEntidadSNCF = doc.SelectNodes("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']/*[name()='nomina12:Emisor']/*[name()='nomina12:EntidadSNCF']");
                     XmlNodeList receptorNomina = doc.SelectNodes(StringResources.Strings.qZdWvqGMnV(51292));
-                    XmlNodeList Percepciones = doc.SelectNodes("/cfdi:Comprobante/cfdi:Complemento/nomina12:Nomina/nomina12:Percepciones");
-                    XmlNodeList Deducciones = doc.SelectNodes("/cfdi:Comprobante/cfdi:Complemento/nomina12:Nomina/nomina12:Deducciones");
+                    XmlNodeList Percepciones = doc.SelectNodes("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']/*[name()='nomina12:Percepciones']");
+                    XmlNodeList Deducciones = doc.SelectNodes("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']/*[name()='nomina12:Deducciones']");
 
                     foreach (XmlNode nodo in Comprobante)
                     {
@@ -400,7 +399,7 @@ namespace Generar_XML_de_Nomina.Clases
                         else
                             Lineas = dtRecibosXMLPercepciones.Select(string.Format("Comentario3='{0}'", dR["Comentario3"].ToString().Replace("'", "''")));
 
-                        XmlNode tagPercepciones = doc.SelectSingleNode("/cfdi:Comprobante/cfdi:Complemento/nomina12:Nomina/nomina12:Percepciones");
+                        XmlNode tagPercepciones = doc.SelectSingleNode("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']/*[name()='nomina12:Percepciones']");
 
                         foreach (DataRow Linea in Lineas)
                         {
@@ -439,7 +438,7 @@ namespace Generar_XML_de_Nomina.Clases
                         else
                             Lineas = dtRecibosXMLDeducciones.Select(string.Format("Comentario3='{0}'", dR["Comentario3"].ToString().Replace("'", "''")));
 
-                        XmlNode tagDeducciones = doc.SelectSingleNode("/cfdi:Comprobante/cfdi:Complemento/nomina12:Nomina/nomina12:Deducciones");
+                        XmlNode tagDeducciones = doc.SelectSingleNode("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']/*[name()='nomina12:Deducciones']");
 
                         foreach (DataRow Linea in Lineas)
                         {

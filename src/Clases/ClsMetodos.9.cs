@@ -34,8 +34,6 @@ namespace Generar_XML_de_Nomina.Clases
 
             Tabla_dtErrores();
 
-            objini = new ClsAdministradorINI(System.IO.Path.GetDirectoryName(Application.ExecutablePath) + "\\Configuracion.ini");
-
             try
             {
                 lblProceso.Invoke(new MethodInvoker(delegate () { lblProceso.Text = "Consultando datos para generar recibos..."; }));
@@ -47,6 +45,7 @@ namespace Generar_XML_de_Nomina.Clases
                 SELECT_ReciboXMLDeducciones();
 
                 SELECT_ReciboXMLPensionados();
+                objini = new ClsAdministradorINI(System.IO.Path.GetDirectoryName(Application.ExecutablePath) + "\\Configuracion.ini");
 
                 
 
@@ -128,27 +127,27 @@ namespace Generar_XML_de_Nomina.Clases
 
                     xmlDoc.Load(rutaCompletaNombreArchivoDestino);
 
-                    XmlNodeList xn = xmlDoc.SelectNodes("/cfdi:Comprobante");
+                    XmlNodeList xn = xmlDoc.SelectNodes("/*[local-name()='Comprobante']");
 
-                    XmlNodeList xnEmisor = xmlDoc.SelectNodes("/cfdi:Comprobante/cfdi:Emisor");
+                    XmlNodeList xnEmisor = xmlDoc.SelectNodes("/*[local-name()='Comprobante']/*[name()='cfdi:Emisor']");
 
-                    XmlNodeList xnReceptor = xmlDoc.SelectNodes("/cfdi:Comprobante/cfdi:Receptor");
+                    XmlNodeList xnReceptor = xmlDoc.SelectNodes("/*[local-name()='Comprobante']/*[name()='cfdi:Receptor']");
 
-                    XmlNodeList xnConcepto = xmlDoc.SelectNodes("/cfdi:Comprobante/cfdi:Conceptos/cfdi:Concepto");
+                    XmlNodeList xnConcepto = xmlDoc.SelectNodes("/*[local-name()='Comprobante']/*[name()='cfdi:Conceptos']/*[name()='cfdi:Concepto']");
 
-                    XmlNodeList xncomplementoNomina = xmlDoc.SelectNodes("/cfdi:Comprobante/cfdi:Complemento/nomina12:Nomina");
+                    XmlNodeList xncomplementoNomina = xmlDoc.SelectNodes("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']");
 
                     XmlNodeList xnNodoExtra1 = xmlDoc.SelectNodes(StringResources.Strings.Get(50758));
 
                     XmlNodeList xnNodoExtra2 = xmlDoc.SelectNodes(StringResources.Strings.Get(50992));
 
-                    XmlNodeList xnreceptorNomina = xmlDoc.SelectNodes("/cfdi:Comprobante/cfdi:Complemento/nomina12:Nomina/nomina12:Receptor");
+                    XmlNodeList xnreceptorNomina = xmlDoc.SelectNodes("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']/*[name()='nomina12:Receptor']");
 
-                    XmlNodeList xnPercepciones = xmlDoc.SelectNodes("/cfdi:Comprobante/cfdi:Complemento/nomina12:Nomina/nomina12:Percepciones");
+                    XmlNodeList xnPercepciones = xmlDoc.SelectNodes("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']/*[name()='nomina12:Percepciones']");
 
-                    XmlNodeList xnDeducciones = xmlDoc.SelectNodes("/cfdi:Comprobante/cfdi:Complemento/nomina12:Nomina/nomina12:Deducciones");
+                    XmlNodeList xnDeducciones = xmlDoc.SelectNodes("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']/*[name()='nomina12:Deducciones']");
 
-                    XmlNodeList xnPensionados = xmlDoc.SelectNodes("/cfdi:Comprobante/cfdi:Complemento/nomina12:Nomina/nomina12:Pensionados");
+                    XmlNodeList xnPensionados = xmlDoc.SelectNodes("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']/*[name()='nomina12:Pensionados']");
 
 
                     foreach (XmlNode xc in xn)
@@ -739,7 +738,7 @@ namespace Generar_XML_de_Nomina.Clases
                             percepciones = dtRecibosXMLPercepciones.Select(string.Format(StringResources.Strings.Get(54454), EscaparValorFiltro(row[StringResources.Strings.Get(54494)])));
                         }
 
-                        XmlNode nodoPercepciones = xmlDoc.SelectSingleNode("/cfdi:Comprobante/cfdi:Complemento/nomina12:Nomina/nomina12:Percepciones");
+                        XmlNode nodoPercepciones = xmlDoc.SelectSingleNode("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']/*[name()='nomina12:Percepciones']");
                         XmlElement percepcion;
 
                         foreach (DataRow rowPercepcion in percepciones)
@@ -772,7 +771,7 @@ namespace Generar_XML_de_Nomina.Clases
                         }
                     }
 
-                    XmlNode nodoPercepcionesPension = xmlDoc.SelectSingleNode("/cfdi:Comprobante/cfdi:Complemento/nomina12:Nomina/nomina12:Percepciones");
+                    XmlNode nodoPercepcionesPension = xmlDoc.SelectSingleNode("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']/*[name()='nomina12:Percepciones']");
                     XmlElement elementoPension = xmlDoc.CreateElement(StringResources.Strings.Get(54518), StringResources.Strings.Get(7320), StringResources.Strings.Get(7320));
                     elementoPension.SetAttribute(StringResources.Strings.Get(57192), "0");
                     elementoPension.SetAttribute(StringResources.Strings.Get(57228), "0");
@@ -844,13 +843,13 @@ namespace Generar_XML_de_Nomina.Clases
                             deducciones = dtRecibosXMLDeducciones.Select(string.Format(StringResources.Strings.Get(54454), EscaparValorFiltro(row[StringResources.Strings.Get(54494)])));
                         }
 
-                        XmlNode nodoDeducciones = xmlDoc.SelectSingleNode("/cfdi:Comprobante/cfdi:Complemento/nomina12:Nomina/nomina12:Deducciones");
+                        XmlNode nodoDeducciones = xmlDoc.SelectSingleNode("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']/*[name()='nomina12:Deducciones']");
                         tipoHoras = "";
                         XmlElement deduccion;
 
                         if (deducciones.Length == 0)
                         {
-                            XmlNode nodoNomina = xmlDoc.SelectSingleNode("/cfdi:Comprobante/cfdi:Complemento/nomina12:Nomina");
+                            XmlNode nodoNomina = xmlDoc.SelectSingleNode("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']");
                             nodoNomina.RemoveChild(nodoDeducciones);
                         }
                         else
@@ -888,8 +887,8 @@ namespace Generar_XML_de_Nomina.Clases
                     }
                     else
                     {
-                        XmlNode nodoNomina = xmlDoc.SelectSingleNode("/cfdi:Comprobante/cfdi:Complemento/nomina12:Nomina");
-                        XmlNode nodoDeducciones = xmlDoc.SelectSingleNode("/cfdi:Comprobante/cfdi:Complemento/nomina12:Nomina/nomina12:Deducciones");
+                        XmlNode nodoNomina = xmlDoc.SelectSingleNode("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']");
+                        XmlNode nodoDeducciones = xmlDoc.SelectSingleNode("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']/*[name()='nomina12:Deducciones']");
                         nodoNomina.RemoveChild(nodoDeducciones);
                     }
                     
