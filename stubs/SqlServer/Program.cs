@@ -75,6 +75,8 @@ namespace SqlServerStandIn
         public static void Register(SqliteConnection db)
         {
             db.CreateFunction<object, object, object>("tsql_add", Add, isDeterministic: true);
+            db.CreateFunction<string, long, string>("replicate", (s, n) => s == null ? null : string.Concat(Enumerable.Repeat(s, (int)Math.Max(0, n))), isDeterministic: true);
+            db.CreateFunction<long, string>("space", n => new string(' ', (int)Math.Max(0, n)), isDeterministic: true);
             db.CreateFunction<object, object>("tsql_date", v => Null(v) ? null : Dates.Store(Dates.Of(v)), isDeterministic: true);
             db.CreateFunction<object, object, object>("tsql_datestr", (v, style) =>
                 Null(v) ? null : v is string s && Dates.Parse(s) is { } d ? Dates.Format(d, Convert.ToInt32(style)) : Tokens.Text(v), isDeterministic: true);

@@ -54,8 +54,8 @@ sealed class Session(string dataDir) : IDisposable
                     }
                     continue;
                 case 0x01:
-                    if ((message.Status & 0x08) != 0 && database != loginDatabase) Use(loginDatabase, login: true);
-                    else if ((message.Status & 0x08) != 0) Use(database, login: true);  // drops the #temp tables
+                    // A pooled connection's reset: back to the login's database, without the #temp tables.
+                    if ((message.Status & 0x08) != 0) Use(loginDatabase, login: true);
                     var headers = BitConverter.ToInt32(message.Data, 0);
                     Batch(Encoding.Unicode.GetString(message.Data, headers, message.Data.Length - headers));
                     break;

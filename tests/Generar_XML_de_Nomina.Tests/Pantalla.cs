@@ -35,7 +35,7 @@ namespace Generar_XML_de_Nomina.Tests
                 }
                 else if (forma.Modal && vistos.Add(forma))
                 {
-                    Dialogo(forma);
+                    forma.BeginInvoke((Action)(() => Dialogo(forma)));
                 }
             }
         }
