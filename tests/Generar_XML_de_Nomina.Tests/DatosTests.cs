@@ -165,19 +165,9 @@ namespace Generar_XML_de_Nomina.Tests
                 paquete.SaveAs(new FileInfo(ruta));
             }
             var metodos = new ClsMetodos();
+            // Each import runs on a screen of its own, as the program's import screens do.
             Func<string, int, string, bool> importar = (opcion, columnas, pestaña) =>
-            {
-                // Each import runs on a screen of its own, as the program's import screens do.
-                using (var forma = new Form())
-                {
-                    var etiqueta = new Label();
-                    var barra = new ProgressBar();
-                    forma.Controls.Add(etiqueta);
-                    forma.Controls.Add(barra);
-                    forma.Show();
-                    return metodos.SELECT_Excel(ruta, columnas, etiqueta, barra, opcion, pestaña, false, "4.0");
-                }
-            };
+                Pantalla.ConEtiquetaYBarra((etiqueta, barra) => metodos.SELECT_Excel(ruta, columnas, etiqueta, barra, opcion, pestaña, false, "4.0"));
 
             Assert.False(importar("LOGIN", 10, "LOGIN"), metodos.mensajeError);
             var usuarios = servidor.Consultar("SELECT Nick, PASSWORD FROM LOGIN", "TELNEREN_Info_Nomina");

@@ -107,16 +107,8 @@ UPDATE imss_emp_movtos_tb SET FolioImss = (SELECT B.folio_imss FROM imss_trabaja
         // Calls the generator as the screens do: a label and a progress bar on a shown form.
         private static void Generar(Func<ClsMetodos, Label, ProgressBar, bool> generador)
         {
-            using (var forma = new Form())
-            {
-                var etiqueta = new Label();
-                var barra = new ProgressBar();
-                forma.Controls.Add(etiqueta);
-                forma.Controls.Add(barra);
-                forma.Show();
-                var metodos = new ClsMetodos();
-                Assert.False(generador(metodos, etiqueta, barra), metodos.mensajeError);
-            }
+            var metodos = new ClsMetodos();
+            Assert.False(Pantalla.ConEtiquetaYBarra((etiqueta, barra) => generador(metodos, etiqueta, barra)), metodos.mensajeError);
         }
 
         private static void Revisar(string carpeta, string exento, string importe, string pensionados = null)

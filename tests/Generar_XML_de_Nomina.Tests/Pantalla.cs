@@ -40,6 +40,20 @@ namespace Generar_XML_de_Nomina.Tests
             }
         }
 
+        // Runs a ClsMetodos job as the screens call it: with a label and a progress bar on a shown form.
+        public static T ConEtiquetaYBarra<T>(Func<Label, ProgressBar, T> trabajo)
+        {
+            using (var forma = new Form())
+            {
+                var etiqueta = new Label();
+                var barra = new ProgressBar();
+                forma.Controls.Add(etiqueta);
+                forma.Controls.Add(barra);
+                forma.Show();
+                return trabajo(etiqueta, barra);
+            }
+        }
+
         public static void Clic(object forma, string manejador)
         {
             forma.GetType().GetMethod(manejador, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(forma, new object[] { forma, EventArgs.Empty });

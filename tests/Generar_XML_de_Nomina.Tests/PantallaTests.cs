@@ -75,8 +75,7 @@ namespace Generar_XML_de_Nomina.Tests
         public void Al_abrir_la_ventana_lista_las_empresas_y_sin_servidor_avisa_la_conectividad()
         {
             var empresas = Pantalla.Control<ComboBox>(Abrir(), "cbEmpresas");
-            Assert.Equal(1, empresas.Items.Count);
-            Assert.Equal("Escuela Kemper Urgate", empresas.GetItemText(empresas.Items[0]));
+            Assert.Equal("Escuela Kemper Urgate", empresas.GetItemText(Assert.Single(empresas.Items)));
             Assert.Empty(pantalla.Avisos);
             forma.Dispose();
 
