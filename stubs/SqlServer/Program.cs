@@ -1,6 +1,6 @@
 // Stand-in for SQL Server used for running and testing the program on Linux (SQLite storage).
 // Program.cs: listens on 127.0.0.1:--port, keeps each database as one SQLite file in --data, and holds the
-// functions that SQLite lacks (T-SQL's '+', CONVERT with a date style, DATEDIFF, DATEADD).
+// functions that SQLite lacks (T-SQL's '+', CONVERT with a date style).
 //   dotnet run --project stubs/SqlServer -- --port 14330 --data <folder>
 using System.Globalization;
 using System.Net;
@@ -75,15 +75,9 @@ namespace SqlServerStandIn
         public static void Register(SqliteConnection db)
         {
             db.CreateFunction<object, object, object>("tsql_add", Add, isDeterministic: true);
-            db.CreateFunction<string, long, string>("replicate", (s, n) => s == null ? null : string.Concat(Enumerable.Repeat(s, (int)Math.Max(0, n))), isDeterministic: true);
-            db.CreateFunction<long, string>("space", n => new string(' ', (int)Math.Max(0, n)), isDeterministic: true);
             db.CreateFunction<object, object>("tsql_date", v => Null(v) ? null : Dates.Store(Dates.Of(v)), isDeterministic: true);
             db.CreateFunction<object, object, object>("tsql_datestr", (v, style) =>
                 Null(v) ? null : v is string s && Dates.Parse(s) is { } d ? Dates.Format(d, Convert.ToInt32(style)) : Tokens.Text(v), isDeterministic: true);
-            db.CreateFunction<string, object, object, object>("tsql_datediff", (part, a, b) =>
-                Null(a) || Null(b) ? null : DateDiff(part.ToLowerInvariant(), Dates.Of(a), Dates.Of(b)), isDeterministic: true);
-            db.CreateFunction<string, object, object, object>("tsql_dateadd", (part, n, v) =>
-                Null(n) || Null(v) ? null : Dates.Store(DateAdd(part.ToLowerInvariant(), Convert.ToInt32(n, CultureInfo.InvariantCulture), Dates.Of(v))), isDeterministic: true);
         }
 
         static bool Null(object v) => v is null or DBNull;
@@ -106,27 +100,5 @@ namespace SqlServerStandIn
             if (double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var d)) return d;
             throw new InvalidCastException($"Conversion failed when converting the varchar value '{s}' to data type int.");
         }
-
-        static object DateDiff(string part, DateTime a, DateTime b) => part switch
-        {
-            "year" or "yy" or "yyyy" => (long)(b.Year - a.Year),
-            "month" or "mm" or "m" => (long)((b.Year - a.Year) * 12 + b.Month - a.Month),
-            "week" or "wk" or "ww" => (long)(b.Date.AddDays(-(int)b.DayOfWeek) - a.Date.AddDays(-(int)a.DayOfWeek)).TotalDays / 7,
-            "day" or "dd" or "d" => (long)(b.Date - a.Date).TotalDays,
-            "hour" or "hh" => (long)Math.Floor((b - a).TotalHours),
-            "minute" or "mi" or "n" => (long)Math.Floor((b - a).TotalMinutes),
-            _ => (long)Math.Floor((b - a).TotalSeconds),
-        };
-
-        static DateTime DateAdd(string part, int n, DateTime d) => part switch
-        {
-            "year" or "yy" or "yyyy" => d.AddYears(n),
-            "month" or "mm" or "m" => d.AddMonths(n),
-            "week" or "wk" or "ww" => d.AddDays(7 * n),
-            "day" or "dd" or "d" => d.AddDays(n),
-            "hour" or "hh" => d.AddHours(n),
-            "minute" or "mi" or "n" => d.AddMinutes(n),
-            _ => d.AddSeconds(n),
-        };
     }
 }

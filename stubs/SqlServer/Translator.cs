@@ -16,7 +16,7 @@ sealed class Translator
         "CASE type WHEN 'table' THEN 'USER_TABLE' ELSE 'VIEW' END AS type_desc FROM sqlite_master " +
         "WHERE type IN ('table','view') AND name NOT LIKE 'sqlite%')";
     static readonly HashSet<string> Functions = new(StringComparer.OrdinalIgnoreCase)
-        { "GETDATE", "SYSDATETIME", "ISNULL", "LEN", "SUBSTRING", "CHARINDEX", "OBJECT_ID", "DATEDIFF", "DATEADD", "YEAR", "MONTH", "DAY" };
+        { "GETDATE", "ISNULL", "OBJECT_ID" };
 
     readonly IList<TSqlParserToken> tokens;
     readonly Session session;
@@ -158,15 +158,9 @@ sealed class Translator
                 var p = fc.Parameters.Select(Emit).ToList();
                 return fc.FunctionName.Value.ToUpperInvariant() switch
                 {
-                    "GETDATE" or "SYSDATETIME" => "strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')",
+                    "GETDATE" => "strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')",
                     "ISNULL" => $"ifnull({p[0]}, {p[1]})",
-                    "LEN" => $"length(rtrim({p[0]}))",
-                    "SUBSTRING" => $"substr({p[0]}, {p[1]}, {p[2]})",
-                    "CHARINDEX" => $"instr({p[1]}, {p[0]})",
-                    "OBJECT_ID" => ObjectId(fc.Parameters[0]),
-                    "DATEDIFF" => $"tsql_datediff({Literal(p[0].Trim())}, {p[1]}, {p[2]})",
-                    "DATEADD" => $"tsql_dateadd({Literal(p[0].Trim())}, {p[1]}, {p[2]})",
-                    var part => $"CAST(strftime('{(part == "YEAR" ? "%Y" : part == "MONTH" ? "%m" : "%d")}', tsql_date({p[0]})) AS INTEGER)",
+                    _ => ObjectId(fc.Parameters[0]),
                 };
         }
         throw new InvalidOperationException(f.GetType().Name);
