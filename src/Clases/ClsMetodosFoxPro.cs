@@ -127,12 +127,10 @@ namespace Generar_XML_de_Nomina.Clases
             }
 
             byte[] datos = LeerBytes(archivo);
-            byte version = datos[0];
             int registros = BitConverter.ToInt32(datos, 4);
             int longitudEncabezado = BitConverter.ToUInt16(datos, 8);
             int longitudRegistro = BitConverter.ToUInt16(datos, 10);
             Encoding codificacion = Codificacion(datos[29]);
-            bool visualFoxPro = version == 0x30 || version == 0x31 || version == 0x32;
 
             List<CampoDbf> campos = new List<CampoDbf>();
             int posicion = 1;
@@ -170,9 +168,6 @@ namespace Generar_XML_de_Nomina.Clases
                 dtTabla.Columns.Add(campo.Nombre, tipo);
             }
 
-            byte[] memo = null;
-            int bloqueMemo = 512;
-            bool memoFpt = false;
             for (int r = 0; r < registros; r++)
             {
                 int inicio = longitudEncabezado + r * longitudRegistro;
@@ -221,43 +216,6 @@ namespace Generar_XML_de_Nomina.Clases
                                 row[campo.Nombre] = false;
                             }
                             break;
-                        case 'M':
-                            int bloque;
-                            if (visualFoxPro && campo.Longitud == 4)
-                            {
-                                bloque = BitConverter.ToInt32(datos, inicio + campo.Posicion);
-                            }
-                            else if (!int.TryParse(texto.Trim(), out bloque))
-                            {
-                                bloque = 0;
-                            }
-                            if (bloque > 0)
-                            {
-                                if (memo == null)
-                                {
-                                    string archivoMemo = BuscarArchivo(ruta, tabla, ".fpt");
-                                    memoFpt = archivoMemo != null;
-                                    if (archivoMemo == null)
-                                    {
-                                        archivoMemo = BuscarArchivo(ruta, tabla, ".dbt");
-                                    }
-                                    if (archivoMemo == null)
-                                    {
-                                        throw new FileNotFoundException("No existe el archivo memo de la tabla " + tabla + ".");
-                                    }
-                                    memo = LeerBytes(archivoMemo);
-                                    if (memoFpt)
-                                    {
-                                        bloqueMemo = (memo[6] << 8) | memo[7];
-                                    }
-                                }
-                                row[campo.Nombre] = LeerMemo(memo, bloque * bloqueMemo, memoFpt, codificacion);
-                            }
-                            else
-                            {
-                                row[campo.Nombre] = "";
-                            }
-                            break;
                         default:
                             row[campo.Nombre] = texto;
                             break;
@@ -266,23 +224,6 @@ namespace Generar_XML_de_Nomina.Clases
                 dtTabla.Rows.Add(row);
             }
             return dtTabla;
-        }
-
-        private static string LeerMemo(byte[] memo, int inicio, bool memoFpt, Encoding codificacion)
-        {
-            if (memoFpt)
-            {
-                // Visual FoxPro / FoxPro 2: tipo (4 bytes) y longitud (4 bytes) en big-endian, luego el texto.
-                int longitud = (memo[inicio + 4] << 24) | (memo[inicio + 5] << 16) | (memo[inicio + 6] << 8) | memo[inicio + 7];
-                return codificacion.GetString(memo, inicio + 8, longitud).TrimEnd(' ', '\0');
-            }
-            // dBase III: el texto termina en 0x1A.
-            int fin = Array.IndexOf(memo, (byte)0x1A, inicio);
-            if (fin < 0)
-            {
-                fin = memo.Length;
-            }
-            return codificacion.GetString(memo, inicio, fin - inicio).TrimEnd(' ', '\0');
         }
 
         private static string BuscarArchivo(string ruta, string tabla, string extension)
