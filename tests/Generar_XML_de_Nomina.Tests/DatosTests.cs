@@ -32,6 +32,17 @@ namespace Generar_XML_de_Nomina.Tests
         }
 
         [Fact]
+        public void Una_consulta_sobre_una_tabla_que_no_existe_da_el_mensaje_del_servidor()
+        {
+            Servidor.EscribirConfig("127.0.0.1," + servidor.Puerto, "SIN_TABLAS");
+            var metodos = new ClsMetodos();
+            metodos.SELECT_ConfiguracionCorreo();
+            Servidor.EscribirConfig("127.0.0.1," + servidor.Puerto);
+            Assert.True(metodos.estatusError);
+            Assert.Contains("Invalid object name 'CONFIGURACION_CORREO'", metodos.mensajeError);
+        }
+
+        [Fact]
         public void CREATE_DATA_BASE_crea_BASE_INFOEXCEL_y_DELETE_InformacionExcel_borra_los_renglones_que_nombra()
         {
             Assert.False(new ClsMetodos().CREATE_DATA_BASE());

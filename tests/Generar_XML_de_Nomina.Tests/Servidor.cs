@@ -50,10 +50,10 @@ namespace Generar_XML_de_Nomina.Tests
             EscribirConfig("127.0.0.1," + Puerto);
         }
 
-        public static void EscribirConfig(string servidor)
+        public static void EscribirConfig(string servidor, string baseDatos = "NOMINA")
         {
             File.WriteAllText(Path.Combine(Carpeta, "config.ini"),
-                "[Acceso]\r\nserver=" + servidor + "\r\nuser=sa\r\npass=nomina\r\nbase_datos=NOMINA\r\nbase_datos_timbrado=TIMBRADO\r\n" +
+                "[Acceso]\r\nserver=" + servidor + "\r\nuser=sa\r\npass=nomina\r\nbase_datos=" + baseDatos + "\r\nbase_datos_timbrado=TIMBRADO\r\n" +
                 "[ComprobantesFiscales]\r\nfacturaRutaEmpresas=\r\n");
         }
 
