@@ -51,23 +51,10 @@ namespace SqlServerStandIn
         public static DateTime? Parse(string s) =>
             DateTime.TryParseExact(s.Trim(), Formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d) ? d : null;
 
-        public static string Store(DateTime d) => d.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
-
-        // CONVERT(VARCHAR, date, style)
-        public static string Format(DateTime d, int style) => d.ToString(style switch
-        {
-            1 => "MM/dd/yy", 101 => "MM/dd/yyyy", 3 => "dd/MM/yy", 103 => "dd/MM/yyyy", 4 => "dd.MM.yy", 104 => "dd.MM.yyyy",
-            5 => "dd-MM-yy", 105 => "dd-MM-yyyy", 106 => "dd MMM yyyy", 108 => "HH:mm:ss", 110 => "MM-dd-yyyy",
-            111 => "yyyy/MM/dd", 112 => "yyyyMMdd", 120 => "yyyy-MM-dd HH:mm:ss", 121 => "yyyy-MM-dd HH:mm:ss.fff", 23 => "yyyy-MM-dd",
-            126 => d.Millisecond == 0 ? "yyyy-MM-ddTHH:mm:ss" : "yyyy-MM-ddTHH:mm:ss.fff",
-            _ => "MMM d yyyy h:mmtt",
-        }, CultureInfo.InvariantCulture);
-
-        public static DateTime Of(object v)
-        {
-            if (v is string s && Parse(s) is { } d) return d;
-            throw new InvalidCastException("Conversion failed when converting date and/or time from character string.");
-        }
+        // CONVERT(VARCHAR, date, 105): the only style the program asks for.
+        public static string Format(DateTime d, int style) => style == 105
+            ? d.ToString("dd-MM-yyyy", CultureInfo.InvariantCulture)
+            : throw new NotSupportedException($"The stand-in converts dates with style 105 only, not {style}.");
     }
 
     static class Functions
@@ -75,7 +62,6 @@ namespace SqlServerStandIn
         public static void Register(SqliteConnection db)
         {
             db.CreateFunction<object, object, object>("tsql_add", Add, isDeterministic: true);
-            db.CreateFunction<object, object>("tsql_date", v => Null(v) ? null : Dates.Store(Dates.Of(v)), isDeterministic: true);
             db.CreateFunction<object, object, object>("tsql_datestr", (v, style) =>
                 Null(v) ? null : v is string s && Dates.Parse(s) is { } d ? Dates.Format(d, Convert.ToInt32(style)) : Tokens.Text(v), isDeterministic: true);
         }

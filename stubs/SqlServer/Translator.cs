@@ -52,10 +52,9 @@ sealed class Translator
 
     bool IsSpecial(TSqlFragment f) => f switch
     {
-        SchemaObjectName or NamedTableReference or ConvertCall or CastCall or LeftFunctionCall or RightFunctionCall or TopRowFilter => true,
+        SchemaObjectName or NamedTableReference or ConvertCall or CastCall => true,
         FunctionCall fc => Functions.Contains(fc.FunctionName.Value),
         BinaryExpression be => be.BinaryExpressionType == BinaryExpressionType.Add,
-        QuerySpecification qs => qs.TopRowFilter != null,
         SelectScalarExpression se => se.ColumnName != null || topColumns.Contains(se),
         _ => false,
     };
@@ -139,17 +138,9 @@ sealed class Translator
                 return Convert(c.DataType, Emit(c.Parameter), c.Style);
             case CastCall c:
                 return Convert(c.DataType, Emit(c.Parameter), null);
-            case LeftFunctionCall l:
-                return $"substr({Emit(l.Parameters[0])}, 1, {Emit(l.Parameters[1])})";
-            case RightFunctionCall r:
-                return $"substr({Emit(r.Parameters[0])}, -({Emit(r.Parameters[1])}))";
             case BinaryExpression b:
                 // '+' adds numbers and joins strings: which one depends on the values, so it is decided when it runs.
                 return $"tsql_add({Emit(b.FirstExpression)}, {Emit(b.SecondExpression)})";
-            case TopRowFilter:
-                return "";
-            case QuerySpecification q:
-                return EmitRange(q.FirstTokenIndex, q.LastTokenIndex) + " LIMIT " + Emit(q.TopRowFilter.Expression);
             case SelectScalarExpression s:
                 var column = s.ColumnName?.Value ?? (s.Expression is ColumnReferenceExpression cr && cr.MultiPartIdentifier != null
                     ? cr.MultiPartIdentifier.Identifiers[^1].Value : "");
@@ -181,20 +172,11 @@ sealed class Translator
         var args = (type as ParameterizedDataTypeReference)?.Parameters ?? new List<Literal>();
         switch (name)
         {
-            case "varchar" or "nvarchar" or "char" or "nchar" or "text" or "ntext":
+            case "varchar" or "nvarchar":
                 var text = style != null ? $"tsql_datestr({value}, {Emit(style)})" : $"CAST({value} AS TEXT)";
                 return args.Count == 1 && args[0] is IntegerLiteral n ? $"substr({text}, 1, {n.Value})" : text;
-            case "int" or "bigint" or "smallint" or "tinyint" or "bit":
-                return $"CAST({value} AS INTEGER)";
-            case "float" or "real":
+            case "float":
                 return $"CAST({value} AS REAL)";
-            case "decimal" or "numeric" or "money" or "smallmoney":
-                var scale = args.Count == 2 ? args[1].Value : name.EndsWith("money") ? "4" : "0";
-                return $"round(CAST({value} AS REAL), {scale})";
-            case "datetime" or "smalldatetime" or "datetime2":
-                return $"tsql_date({value})";
-            case "date":
-                return $"substr(tsql_date({value}), 1, 10)";
         }
         throw new TsqlError(50000, $"The stand-in does not convert to {name}.");
     }
