@@ -212,7 +212,6 @@ namespace Generar_XML_de_Nomina.Clases
                             campos.AppendLine("B.TotalParcialidad,B.MontoDiario,B.IngresoAcumulable,B.IngresoNoAcumulable");
                             tabla.AppendLine("rp_hist_movtos_tb as A");
                             tabla.AppendLine("LEFT JOIN imss_trabajador_tb as B on A.folio_imss = B.folio_imss");
-                            tabla.AppendLine("LEFT JOIN imss_emp_movtos_tb as C on C.FolioImss = B.folio_imss");
 
                             dtRecibosXMLPensionados = getSelectQueryDataTable(tabla.ToString(), campos.ToString(), where.ToString(), con);
                         }
@@ -269,13 +268,14 @@ namespace Generar_XML_de_Nomina.Clases
                         {
                             campos.AppendLine("id_bitacora,fecha,mensaje_error");
                             tabla.AppendLine("bitacora_errores_tb");
+                            string insercion = "INSERT INTO " + tabla.ToString().Trim() + " (" + campos.ToString().Trim() + ") SELECT '{0}','{1}','{2}'";
 
                             foreach (DataRow dr in dtErroresBitacora.Rows)
                             {
                                 noContrato += 1;
                                 if (noContrato <= 900)
                                 {
-                                    query.AppendLine(string.Format("INSERT INTO " + tabla.ToString().Trim() + " (" + campos.ToString().Trim() + ") SELECT '{0}','{1}','{2}'",
+                                    query.AppendLine(string.Format(insercion,
                                         Convert.ToString(dr["id_bitacora"]).Replace("'", "''"),
                                         Convert.ToString(dr["fecha"]).Replace("'", "''"),
                                         Convert.ToString(dr["mensaje_error"]).Replace("'", "''")));
