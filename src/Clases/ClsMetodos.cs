@@ -103,6 +103,7 @@ namespace Generar_XML_de_Nomina.Clases
                             query.AppendLine("SELECT CONVERT(VARCHAR(20),TE.FECHAHOLA,105) AS FECHA_ERROR,TE.ID_EMPRESA_GENERADOR AS NO_CONTRATO,'ERROR AL CREAR XML' AS PROCESO,");
                             query.AppendLine("TE.NOMBRE_EMPRESA_GENERADOR AS EMPRESA_EMISORA,(CONVERT(VARCHAR(20),TerminalEmpleado)+' '+TE.NOMBRE) AS EMPLEADO");
                             query.AppendLine("FROM TERMIN_EMPLEADOS TE WHERE TE.LEIDO = '0') Q");
+                            query.AppendLine("SELECT FECHA,CONTRATO,PROCESO,UUID,EMPRESA_EMISORA,EMPLEADO FROM BITACORA_GENERACION_NOMINA");
                         }
                         if (opcion.Equals("FINIQUITOS"))
                         {
@@ -113,6 +114,7 @@ namespace Generar_XML_de_Nomina.Clases
                             query.AppendLine("SELECT CONVERT(VARCHAR(20),TE.FECHAHOLA,105) AS FECHA_ERROR,TE.ID_EMPRESA_GENERADOR AS NO_CONTRATO,'ERROR AL CREAR XML' AS PROCESO,");
                             query.AppendLine("TE.NOMBRE_EMPRESA_GENERADOR AS EMPRESA_EMISORA,(CONVERT(VARCHAR(20),TerminalEmpleado)+' '+TE.NOMBRE) AS EMPLEADO");
                             query.AppendLine("FROM TERMIN_EMPLEADOS TE WHERE TE.LEIDO = '0') Q");
+                            query.AppendLine("SELECT FECHA,CONTRATO,PROCESO,UUID,EMPRESA_EMISORA,EMPLEADO FROM BITACORA_GENERACION_NOMINA");
                         }
                         dtBitacoraErrores = getSelectQueryDataTable(query.ToString(), con);
                     }

@@ -229,10 +229,10 @@ namespace Generar_XML_de_Nomina.Tests
                 "INSERT INTO TERMIN_EMPLEADOS (FECHAHOLA, ID_EMPRESA_GENERADOR, NOMBRE_EMPRESA_GENERADOR, TerminalEmpleado, NOMBRE, LEIDO) VALUES ('2024-05-17 08:30:00', 'E1', 'Kemper', '7', 'JUAN PEREZ', '0') " +
                 "INSERT INTO TERMIN_EMPLEADOS (FECHAHOLA, ID_EMPRESA_GENERADOR, NOMBRE_EMPRESA_GENERADOR, TerminalEmpleado, NOMBRE, LEIDO) VALUES ('2024-05-18 08:30:00', 'E1', 'Kemper', '8', 'ANA DIAZ', '1')");
             var metodos = new ClsMetodos();
-            metodos.SELECT_BitacoraErrores("RH");
+            DataTable bitacora = metodos.SELECT_BitacoraErrores("RH");
             Assert.False(metodos.estatusError, metodos.mensajeError);
 
-            DataRow renglon = servidor.Consultar("SELECT FECHA, CONTRATO, PROCESO, UUID, EMPRESA_EMISORA, EMPLEADO FROM BITACORA_GENERACION_NOMINA").Rows.Cast<DataRow>().Single();
+            DataRow renglon = bitacora.Rows.Cast<DataRow>().Single();
             Assert.Equal(new object[] { "17-05-2024", "E1", "ERROR AL CREAR XML", "", "Kemper", "7 JUAN PEREZ" }, renglon.ItemArray);
         }
 
