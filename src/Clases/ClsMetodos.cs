@@ -264,11 +264,11 @@ namespace Generar_XML_de_Nomina.Clases
                             File.Delete(dr["XML_NOMINA"].ToString() + ".pdf");
                         }
                         archivoPDFGenerado = new FileStream(dr["XML_NOMINA"].ToString()+".pdf", FileMode.OpenOrCreate, FileAccess.ReadWrite);
-                    }
                         
                     document.Save(archivoPDFGenerado);
                     document.Close(true);
                     archivoPDFGenerado.Close();
+                    }
                 }
                 archivoPDFGenerado.Close();
             }

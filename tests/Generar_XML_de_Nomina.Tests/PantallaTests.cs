@@ -231,6 +231,7 @@ namespace Generar_XML_de_Nomina.Tests
             File.WriteAllText(Path.Combine(recibos, "B2.html"), "<html><body><h1>Recibo de Benito Perez</h1></body></html>");
             var recibosNomina = new DataTable();
             recibosNomina.Columns.Add("XML_NOMINA");
+            recibosNomina.Rows.Add(Path.Combine(recibos, "SIN_HTML"));
             recibosNomina.Rows.Add(Path.Combine(recibos, "A1"));
             recibosNomina.Rows.Add(Path.Combine(recibos, "B2"));
 
