@@ -187,7 +187,7 @@ namespace Generar_XML_de_Nomina.Clases
                     lblProceso.Invoke(new MethodInvoker(delegate () { lblProceso.Visible = true; }));
                     //Se muestra la barra de proceso            
                     pbProcessBar.Invoke(new MethodInvoker(delegate () { pbProcessBar.Visible = true; }));
-                    pbProcessBar.Invoke(new MethodInvoker(delegate () { pbProcessBar.Value = 0; }));
+                    pbProcessBar.Invoke(new MethodInvoker(delegate () { pbProcessBar.Value = pbProcessBar.Minimum; }));
 
                     //Variables
                     string infoBD = "";

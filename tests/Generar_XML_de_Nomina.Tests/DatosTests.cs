@@ -176,19 +176,22 @@ namespace Generar_XML_de_Nomina.Tests
                 paquete.SaveAs(new FileInfo(ruta));
             }
             var metodos = new ClsMetodos();
-            // Each import runs on a screen of its own, as the program's import screens do.
-            Func<string, int, string, bool> importar = (opcion, columnas, pestaña) =>
-                Pantalla.ConEtiquetaYBarra((etiqueta, barra) => metodos.SELECT_Excel(ruta, columnas, etiqueta, barra, opcion, pestaña, false, "4.0"));
+            Pantalla.ConEtiquetaYBarra((etiqueta, barra) =>
+            {
+                Func<string, int, string, bool> importar = (opcion, columnas, pestaña) =>
+                    metodos.SELECT_Excel(ruta, columnas, etiqueta, barra, opcion, pestaña, false, "4.0");
 
-            Assert.False(importar("LOGIN", 10, "LOGIN"), metodos.mensajeError);
-            var usuarios = servidor.Consultar("SELECT Nick, PASSWORD FROM LOGIN", "TELNEREN_Info_Nomina");
-            Assert.Equal(new object[] { "admon", "o'brien" }, usuarios.Rows.Cast<DataRow>().Select(r => r["Nick"]));
+                Assert.False(importar("LOGIN", 10, "LOGIN"), metodos.mensajeError);
+                var usuarios = servidor.Consultar("SELECT Nick, PASSWORD FROM LOGIN", "TELNEREN_Info_Nomina");
+                Assert.Equal(new object[] { "admon", "o'brien" }, usuarios.Rows.Cast<DataRow>().Select(r => r["Nick"]));
 
-            Assert.True(importar("timbrar", 6, "Timbrar"));
-            Assert.Equal("datoInvalidoColumnaD", metodos.mensajeError);
+                Assert.True(importar("timbrar", 6, "Timbrar"));
+                Assert.Equal("datoInvalidoColumnaD", metodos.mensajeError);
 
-            Assert.True(importar("LOGIN", 10, "Empleados"));
-            Assert.StartsWith("El Excel seleccionado no cuenta con una hoja de Empleados", metodos.mensajeError);
+                Assert.True(importar("LOGIN", 10, "Empleados"));
+                Assert.StartsWith("El Excel seleccionado no cuenta con una hoja de Empleados", metodos.mensajeError);
+                return true;
+            });
             File.Delete(ruta);
         }
 
