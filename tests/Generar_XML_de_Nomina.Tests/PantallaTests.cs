@@ -3,6 +3,7 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Generar_XML_de_Nomina.Clases;
 using Generar_XML_de_Nomina.GenerarXML;
@@ -251,6 +252,17 @@ namespace Generar_XML_de_Nomina.Tests
                 proceso.WaitForExit();
                 return texto;
             }
+        }
+
+        [Fact]
+        public void Arrastrar_la_ventana_la_deja_abierta_y_en_uso()
+        {
+            Abrir();
+            typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(Pantalla.Control<Panel>(forma, "plBody"), new object[] { new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0) });
+            Timbrar();
+            Assert.False(forma.IsDisposed);
+            Assert.Equal(2, Rejilla.Rows.Count);
         }
 
         [Fact]
