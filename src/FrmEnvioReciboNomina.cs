@@ -100,6 +100,7 @@ namespace Generar_XML_de_Nomina
                     frmEnviarCorreo.drRecibosNomina = drSelect;
                     frmEnviarCorreo.correoEmpresa = correoEmpresa;
                     frmEnviarCorreo.ShowDialog();
+                    frmEnviarCorreo.Dispose();
                 }
             }
         }
@@ -128,7 +129,7 @@ namespace Generar_XML_de_Nomina
 
         private void btnGenerarPDF_Click(object sender, EventArgs e)
         {
-            estatusError = true;
+            estatusError = false;
             mensaejError = "";
             if (dgvRecibosNomina.Rows.Count > 0)
             {
@@ -208,7 +209,7 @@ namespace Generar_XML_de_Nomina
             }
             else
             {
-                m_oWorkerImportarRecibos.RunWorkerAsync();
+                btnImportarRecibos_Click(sender, e);
             }
         }
 
@@ -339,6 +340,7 @@ namespace Generar_XML_de_Nomina
                     rutaPlantillaExcel = importarCorreos.txtPlantillaExcel.Text;
                     m_oWorkerImportarCorreos.RunWorkerAsync();
                 }
+                importarCorreos.Dispose();
             } catch (Exception ex)
             {
                 MessageBox.Show("Error: " + ex.Message, Mensajes.mTituloAviso, MessageBoxButtons.OK, MessageBoxIcon.Information);

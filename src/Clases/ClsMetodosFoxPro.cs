@@ -153,13 +153,21 @@ namespace Generar_XML_de_Nomina.Clases
                     continue; // _NullFlags de Visual FoxPro
                 }
                 Type tipo = typeof(string);
-                if (campo.Tipo == 'N' || campo.Tipo == 'F')
+                if (campo.Tipo == 'N' || campo.Tipo == 'F' || campo.Tipo == 'Y')
                 {
                     tipo = typeof(decimal);
                 }
-                else if (campo.Tipo == 'D')
+                else if (campo.Tipo == 'D' || campo.Tipo == 'T')
                 {
                     tipo = typeof(DateTime);
+                }
+                else if (campo.Tipo == 'I')
+                {
+                    tipo = typeof(int);
+                }
+                else if (campo.Tipo == 'B')
+                {
+                    tipo = typeof(double);
                 }
                 else if (campo.Tipo == 'L')
                 {
@@ -214,6 +222,24 @@ namespace Generar_XML_de_Nomina.Clases
                             else if (logico == "F" || logico == "N")
                             {
                                 row[campo.Nombre] = false;
+                            }
+                            break;
+                        // Visual FoxPro guarda en binario (little-endian) los enteros, la moneda (entero / 10000),
+                        // los double y la fecha-hora (día juliano y milisegundos del día).
+                        case 'I':
+                            row[campo.Nombre] = BitConverter.ToInt32(datos, inicio + campo.Posicion);
+                            break;
+                        case 'Y':
+                            row[campo.Nombre] = BitConverter.ToInt64(datos, inicio + campo.Posicion) / 10000m;
+                            break;
+                        case 'B':
+                            row[campo.Nombre] = BitConverter.ToDouble(datos, inicio + campo.Posicion);
+                            break;
+                        case 'T':
+                            if (texto.Length > 0)
+                            {
+                                row[campo.Nombre] = new DateTime(1970, 1, 1).AddDays(BitConverter.ToInt32(datos, inicio + campo.Posicion) - 2440588)
+                                    .AddMilliseconds(BitConverter.ToInt32(datos, inicio + campo.Posicion + 4));
                             }
                             break;
                         default:

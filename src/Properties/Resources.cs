@@ -9,8 +9,10 @@ namespace Generar_XML_de_Nomina.Properties
         private static Bitmap Imagen(string nombre)
         {
             using (var flujo = Assembly.GetExecutingAssembly().GetManifestResourceStream("Generar_XML_de_Nomina.Resources." + nombre + ".png"))
+            using (var imagen = new Bitmap(flujo))
             {
-                return new Bitmap(flujo);
+                // GDI+ necesita el flujo mientras viva la imagen: se devuelve una copia que no depende de él.
+                return new Bitmap(imagen);
             }
         }
 

@@ -130,11 +130,13 @@ namespace Generar_XML_de_Nomina.Tests
                 Pantalla.Control<Button>(importar, "btnAceptar").PerformClick();
             };
             Abrir();
-            Timbrar();
 
             escribir("ana.lopez@kemper.mx", "dora@kemper.mx");
             Pantalla.Clic(forma, "btnImportarCorreos_Click");
             Pantalla.EsperarProcesos(forma);
+            Assert.Equal(Mensajes.mTituloAvisoSingle + ": " + Mensajes.mESeleccionarEmpresa, pantalla.Avisos.Single());
+            pantalla.Avisos.Clear();
+            Timbrar();
             escribir("ana@correo.mx", "dora@correo.mx");
             Pantalla.Clic(forma, "btnImportarCorreos_Click");
             Pantalla.EsperarProcesos(forma);
@@ -241,6 +243,12 @@ namespace Generar_XML_de_Nomina.Tests
 
             Assert.Contains("Recibo de Ana Lopez", TextoPdf(Path.Combine(recibos, "A1.pdf")));
             Assert.Contains("Recibo de Benito Perez", TextoPdf(Path.Combine(recibos, "B2.pdf")));
+
+            Abrir();
+            Timbrar();
+            Pantalla.Clic(forma, "btnGenerarPDF_Click");
+            Pantalla.EsperarProcesos(forma);
+            Assert.Empty(pantalla.Avisos);
         }
 
         private static string TextoPdf(string pdf)
