@@ -419,11 +419,11 @@ namespace Generar_XML_de_Nomina.Clases
                             if (!Linea["ImporteExcento"].ToString().Equals("0.00"))
                             {
                                 var importeExcento = string.Format("{0:0.00}", Linea["ImporteExcento"]);
-                                tagPercepcion.SetAttribute("ImporteExcento", importeExcento);
+                                tagPercepcion.SetAttribute("ImporteExento", importeExcento);
                             }
                             else
                             {
-                                tagPercepcion.SetAttribute("ImporteExcento", "0.00");
+                                tagPercepcion.SetAttribute("ImporteExento", "0.00");
                             }
                             tagPercepciones.AppendChild(tagPercepcion);
                         }

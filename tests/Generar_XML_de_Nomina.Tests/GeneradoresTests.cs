@@ -77,7 +77,7 @@ UPDATE imss_emp_movtos_tb SET FolioImss = (SELECT B.folio_imss FROM imss_trabaja
         {
             Apuntar(@"FilesApp\Configuration.ini", "PARAMETROS", "RfcRepoDG");
             Generar((m, l, p) => m.GENERATE_AsimiladosASalarios_XML_4_0(l, p, "4.0", RfcEmpresa, "601", "ESCUELA KEMPER URGATE", "R1", Certificado, "ASI", "Lote", true));
-            Revisar(Path.Combine(salida, "Lote", "XML"), "ImporteExcento", "Importe");
+            Revisar(Path.Combine(salida, "Lote", "XML"), "ImporteExento", "Importe");
         }
 
         [Fact]
