@@ -452,7 +452,7 @@ namespace Generar_XML_de_Nomina.Clases
                         XmlElement nodoHorasExtra;
                         foreach (DataRow rowPercepcion in percepcionesEmpleado)
                         {
-                            nodoPercepcion = archivoXML_4_0.CreateElement("nomina12", "Percepcion", "Percepcion");
+                            nodoPercepcion = archivoXML_4_0.CreateElement("nomina12", "Percepcion", "http://www.sat.gob.mx/nomina12");
                             nodoPercepcion.SetAttribute("TipoPercepcion", string.Format(StringResources.Strings.qZdWvqGMnV(7428), rowPercepcion["TipoPercepcion"]));
                             nodoPercepcion.SetAttribute("ImporteGravado", string.Format(StringResources.Strings.qZdWvqGMnV(7428), rowPercepcion["ImporteGravado"]));
                             nodoPercepcion.SetAttribute("Concepto", string.Format(StringResources.Strings.qZdWvqGMnV(7428), rowPercepcion["Concepto"]));
@@ -472,7 +472,7 @@ namespace Generar_XML_de_Nomina.Clases
                                 }
                                 foreach (DataRow rowHorasExtra in horasExtraEmpleado)
                                 {
-                                    nodoHorasExtra = archivoXML_4_0.CreateElement("nomina12", "HorasExtra", "HorasExtra");
+                                    nodoHorasExtra = archivoXML_4_0.CreateElement("nomina12", "HorasExtra", "http://www.sat.gob.mx/nomina12");
                                     nodoHorasExtra.SetAttribute("Dias", string.Format(StringResources.Strings.qZdWvqGMnV(7428), rowHorasExtra["Dias"]));
                                     nodoHorasExtra.SetAttribute("TipoHoras", string.Format(StringResources.Strings.qZdWvqGMnV(7428), rowHorasExtra["TipoHoras"]));
                                     nodoHorasExtra.SetAttribute("HorasExtra", string.Format(StringResources.Strings.qZdWvqGMnV(7428), rowHorasExtra["HorasExtra"]));
@@ -500,7 +500,7 @@ namespace Generar_XML_de_Nomina.Clases
                         XmlElement nodoDeduccion;
                         foreach (DataRow rowDeduccion in deduccionesEmpleado)
                         {
-                            nodoDeduccion = archivoXML_4_0.CreateElement("nomina12", StringResources.Strings.qZdWvqGMnV(54748), StringResources.Strings.qZdWvqGMnV(54748));
+                            nodoDeduccion = archivoXML_4_0.CreateElement("nomina12", StringResources.Strings.qZdWvqGMnV(54748), "http://www.sat.gob.mx/nomina12");
                             nodoDeduccion.SetAttribute("TipoDeduccion", string.Format(StringResources.Strings.qZdWvqGMnV(7428), rowDeduccion["TipoDeduccion"]));
                             nodoDeduccion.SetAttribute("Clave", string.Format(StringResources.Strings.qZdWvqGMnV(7428), rowDeduccion["Clave"]));
                             nodoDeduccion.SetAttribute("Concepto", string.Format(StringResources.Strings.qZdWvqGMnV(7428), rowDeduccion["Concepto"]));

@@ -458,7 +458,7 @@ namespace Generar_XML_de_Nomina.Clases
 
                         foreach (DataRow Item in dr)
                         {
-                            XmlElement xmlDetailAttachament = newXmlDoc.CreateElement(StringResources.Strings.qZdWvqGMnV(54518), StringResources.Strings.qZdWvqGMnV(54538), StringResources.Strings.qZdWvqGMnV(54538));
+                            XmlElement xmlDetailAttachament = newXmlDoc.CreateElement(StringResources.Strings.qZdWvqGMnV(54518), StringResources.Strings.qZdWvqGMnV(54538), "http://www.sat.gob.mx/nomina12");
 
                             xmlDetailAttachament.SetAttribute(StringResources.Strings.qZdWvqGMnV(54624), String.Format(StringResources.Strings.qZdWvqGMnV(7428), Item[StringResources.Strings.qZdWvqGMnV(54624)])); // Nombre de parametro y valor
                             xmlDetailAttachament.SetAttribute(StringResources.Strings.qZdWvqGMnV(54350), String.Format(StringResources.Strings.qZdWvqGMnV(7428), Item[StringResources.Strings.qZdWvqGMnV(54350)]));
@@ -488,7 +488,7 @@ namespace Generar_XML_de_Nomina.Clases
                     if (Convert.ToInt32(ItemXML[StringResources.Strings.qZdWvqGMnV(56424)]) > 0)
                     {
                         XmlNode node2 = newXmlDoc.SelectSingleNode(StringResources.Strings.qZdWvqGMnV(51530));
-                        XmlElement xmlDetailAttachamentJubilacionPensionRetiro = newXmlDoc.CreateElement(StringResources.Strings.qZdWvqGMnV(54518), StringResources.Strings.qZdWvqGMnV(7220), StringResources.Strings.qZdWvqGMnV(7220));
+                        XmlElement xmlDetailAttachamentJubilacionPensionRetiro = newXmlDoc.CreateElement(StringResources.Strings.qZdWvqGMnV(54518), StringResources.Strings.qZdWvqGMnV(7220), "http://www.sat.gob.mx/nomina12");
 
                         xmlDetailAttachamentJubilacionPensionRetiro.SetAttribute(StringResources.Strings.qZdWvqGMnV(56424), String.Format(StringResources.Strings.qZdWvqGMnV(7428), ItemXML[StringResources.Strings.qZdWvqGMnV(56424)]));
                         xmlDetailAttachamentJubilacionPensionRetiro.SetAttribute(StringResources.Strings.qZdWvqGMnV(56450), String.Format(StringResources.Strings.qZdWvqGMnV(7428), ItemXML[StringResources.Strings.qZdWvqGMnV(56484)]));
@@ -551,7 +551,7 @@ namespace Generar_XML_de_Nomina.Clases
                         {
                             string strImporte = StringResources.Strings.qZdWvqGMnV(53650);
 
-                            XmlElement xmlDetailDeduccion = newXmlDoc.CreateElement(StringResources.Strings.qZdWvqGMnV(54518), StringResources.Strings.qZdWvqGMnV(54748), StringResources.Strings.qZdWvqGMnV(54748));
+                            XmlElement xmlDetailDeduccion = newXmlDoc.CreateElement(StringResources.Strings.qZdWvqGMnV(54518), StringResources.Strings.qZdWvqGMnV(54748), "http://www.sat.gob.mx/nomina12");
 
                             xmlDetailDeduccion.SetAttribute(StringResources.Strings.qZdWvqGMnV(54770), String.Format(StringResources.Strings.qZdWvqGMnV(7428), Item[StringResources.Strings.qZdWvqGMnV(54770)]));
                             xmlDetailDeduccion.SetAttribute(StringResources.Strings.qZdWvqGMnV(54350), String.Format(StringResources.Strings.qZdWvqGMnV(7428), Item[StringResources.Strings.qZdWvqGMnV(54350)]));

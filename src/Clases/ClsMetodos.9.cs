@@ -743,7 +743,7 @@ namespace Generar_XML_de_Nomina.Clases
 
                         foreach (DataRow rowPercepcion in percepciones)
                         {
-                            percepcion = xmlDoc.CreateElement(StringResources.Strings.Get(54518), StringResources.Strings.Get(54538), StringResources.Strings.Get(54538));
+                            percepcion = xmlDoc.CreateElement(StringResources.Strings.Get(54518), StringResources.Strings.Get(54538), "http://www.sat.gob.mx/nomina12");
 
                             if (rowPercepcion[StringResources.Strings.Get(54562)].ToString().Equals("NO"))
                             {
@@ -772,7 +772,7 @@ namespace Generar_XML_de_Nomina.Clases
                     }
 
                     XmlNode nodoPercepcionesPension = xmlDoc.SelectSingleNode("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']/*[name()='nomina12:Percepciones']");
-                    XmlElement elementoPension = xmlDoc.CreateElement(StringResources.Strings.Get(54518), StringResources.Strings.Get(7320), StringResources.Strings.Get(7320));
+                    XmlElement elementoPension = xmlDoc.CreateElement(StringResources.Strings.Get(54518), StringResources.Strings.Get(7320), "http://www.sat.gob.mx/nomina12");
                     elementoPension.SetAttribute(StringResources.Strings.Get(57192), "0");
                     elementoPension.SetAttribute(StringResources.Strings.Get(57228), "0");
                     elementoPension.SetAttribute(StringResources.Strings.Get(56560), "0");
@@ -856,7 +856,7 @@ namespace Generar_XML_de_Nomina.Clases
                         {
                             foreach (DataRow rowDeduccion in deducciones)
                             {
-                                deduccion = xmlDoc.CreateElement(StringResources.Strings.Get(54518), StringResources.Strings.Get(54748), StringResources.Strings.Get(54748));
+                                deduccion = xmlDoc.CreateElement(StringResources.Strings.Get(54518), StringResources.Strings.Get(54748), "http://www.sat.gob.mx/nomina12");
                                 deduccion.SetAttribute(StringResources.Strings.Get(54770), string.Format(StringResources.Strings.Get(7428), rowDeduccion[StringResources.Strings.Get(54770)]));
                                 deduccion.SetAttribute(StringResources.Strings.Get(54350), string.Format(StringResources.Strings.Get(7428), rowDeduccion[StringResources.Strings.Get(54350)]));
                                 deduccion.SetAttribute(StringResources.Strings.Get(54290), string.Format(StringResources.Strings.Get(7428), rowDeduccion[StringResources.Strings.Get(54290)]));

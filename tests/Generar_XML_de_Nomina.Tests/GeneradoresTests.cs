@@ -18,11 +18,13 @@ namespace Generar_XML_de_Nomina.Tests
         private readonly Servidor servidor;
         private readonly string salida = Path.Combine(Path.GetTempPath(), "nomina_xml_" + Guid.NewGuid().ToString("N"));
 
+        private const string Nomina12 = "http://www.sat.gob.mx/nomina12";
+
         // Rfc -> Nombre, TotalPercepciones, its Percepcion nodes, its Deduccion nodes, MontoDiario (as in the rows below).
         private static readonly string[][] esperado =
         {
             new[] { "LOAA800101AB1", "ANA LOPEZ", "5000", "001|P001|Sueldo|4500|500", "002|D002|ISR|400;004|D004|Pension alimenticia|100", "350" },
-            new[] { "PEJB750505CD2", "BENITO PEREZ", "3000", "001|P001|Sueldo|3000|0", "002|D002|ISR|200", "210" },
+            new[] { "PEJB750505CD2", "BENITO PEREZ", "3000", "001|P001|Sueldo|2700|0;019|P019|Horas extra|300|0", "002|D002|ISR|200", "210" },
         };
 
         public GeneradoresTests(Servidor servidor)
@@ -46,7 +48,9 @@ VALUES ('E1', 1, '101', 'LOAA800101MDFPNN01', 'ANA LOPEZ', 'LOAA800101AB1', '202
 INSERT INTO imss_emp_movtos_tb (Observaciones, TipoPercepcion, TipoDeduccion, Clave, Concepto, ImporteGravado, ImporteExento, Importe) VALUES
  ('LOAA800101MDFPNN01', '001', NULL, 'P001', 'Sueldo', 4500, 500, NULL), ('LOAA800101MDFPNN01', NULL, '002', 'D002', 'ISR', NULL, NULL, 400),
  ('LOAA800101MDFPNN01', NULL, '004', 'D004', 'Pension alimenticia', NULL, NULL, 100),
- ('PEJB750505HDFRRN02', '001', NULL, 'P001', 'Sueldo', 3000, 0, NULL), ('PEJB750505HDFRRN02', NULL, '002', 'D002', 'ISR', NULL, NULL, 200)
+ ('PEJB750505HDFRRN02', '001', NULL, 'P001', 'Sueldo', 2700, 0, NULL), ('PEJB750505HDFRRN02', '019', NULL, 'P019', 'Horas extra', 300, 0, NULL),
+ ('PEJB750505HDFRRN02', NULL, '002', 'D002', 'ISR', NULL, NULL, 200)
+INSERT INTO imss_emp_movtos_tb (Observaciones, Dias, TipoHoras, HorasExtra, ImportePagado) VALUES ('PEJB750505HDFRRN02', 1, '01', 3, 300)
 UPDATE rp_hist_movtos_tb SET folio_imss = (SELECT B.folio_imss FROM imss_trabajador_tb B WHERE B.Curp = rp_hist_movtos_tb.CURP)
 UPDATE imss_emp_movtos_tb SET FolioImss = (SELECT B.folio_imss FROM imss_trabajador_tb B WHERE B.Curp = imss_emp_movtos_tb.Observaciones)");
         }
@@ -62,11 +66,18 @@ UPDATE imss_emp_movtos_tb SET FolioImss = (SELECT B.folio_imss FROM imss_trabaja
             Apuntar("Configuracion.ini", "directorios", "reporteGeneral");
             Generar((m, l, p) => m.GENERATE_XML_4_0(l, p, "4.0", RfcEmpresa, "601", "ESCUELA KEMPER URGATE", "R1", Certificado, "NOM", "Lote", false));
             Revisar(Path.Combine(salida, "Lote", "XML"), "ImporteExento", "Importe");
+            // The overtime perception carries its hours, in the payroll namespace.
+            var horas = Directory.GetFiles(Path.Combine(salida, "Lote", "XML"), "*.xml").Select(Cargar)
+                .SelectMany(x => x.GetElementsByTagName("nomina12:HorasExtra").Cast<XmlElement>()).Single();
+            Assert.Equal("1|01|3|300", string.Join("|", horas.GetAttribute("Dias"), horas.GetAttribute("TipoHoras"), horas.GetAttribute("HorasExtra"), Numero(horas.GetAttribute("ImportePagado"))));
+            Assert.Equal("nomina12:Percepcion", horas.ParentNode.Name);
         }
 
         [Fact]
         public void GENERATE_Finiquito_XML_4_0_escribe_un_XML_por_empleado()
         {
+            // Ana is paid a severance (a SeparacionIndemnizacion node).
+            servidor.Consultar("UPDATE imss_trabajador_tb SET TotalSeparacionIndemnizacion = 1000, TotalPagado = 1000 WHERE Curp = 'LOAA800101MDFPNN01'");
             Apuntar(@"Finiquitos\ConfiguracionFiniquitosCFDI.ini", "Rutas", "CarpetaFiniquito");
             Generar((m, l, p) => m.GENERATE_Finiquito_XML_4_0(l, p, "4.0", RfcEmpresa, "601", "ESCUELA KEMPER URGATE", "R1", Certificado, "FIN", "Lote", false));
             Revisar(Path.Combine(salida, "Lote", "Timbrado"), "ImporteExento", "Importe");
@@ -117,8 +128,7 @@ UPDATE imss_emp_movtos_tb SET FolioImss = (SELECT B.folio_imss FROM imss_trabaja
             Assert.Equal(2, archivos.Length);
             foreach (string archivo in archivos)
             {
-                var xml = new XmlDocument();
-                xml.Load(archivo);
+                var xml = Cargar(archivo);
                 var receptor = Nodo(xml, "cfdi:Receptor");
                 string[] fila = esperado.Single(e => e[0] == receptor.GetAttribute("Rfc"));
                 Assert.Equal(fila[1], receptor.GetAttribute("Nombre"));
@@ -130,7 +140,16 @@ UPDATE imss_emp_movtos_tb SET FolioImss = (SELECT B.folio_imss FROM imss_trabaja
                 Assert.Equal(fila[3], Lista(xml, "nomina12:Percepcion", "TipoPercepcion", "Clave", "Concepto", "#ImporteGravado", "#" + exento));
                 Assert.Equal(fila[4], Lista(xml, "nomina12:Deduccion", "TipoDeduccion", "Clave", "Concepto", "#" + importe));
                 if (pensionados != null) Assert.Equal(fila[5], Lista(xml, pensionados, "#MontoDiario"));
+                // Every nomina12 element, the added ones too, is in the payroll namespace.
+                Assert.All(xml.GetElementsByTagName("*").Cast<XmlElement>().Where(e => e.Prefix == "nomina12"), e => Assert.Equal(Nomina12, e.NamespaceURI));
             }
+        }
+
+        private static XmlDocument Cargar(string archivo)
+        {
+            var xml = new XmlDocument();
+            xml.Load(archivo);
+            return xml;
         }
 
         private static XmlElement Nodo(XmlDocument xml, string nombre)
