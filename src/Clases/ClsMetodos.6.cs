@@ -111,8 +111,8 @@ namespace Generar_XML_de_Nomina.Clases
                         }
                         if (nodo.Attributes["Total"] != null)
                         {
-                            double Total = (Convert.ToDouble(row["TotalImpuestosRetenidos"]) + Convert.ToDouble(row["TotalOtrasDeducciones"]));
-                            nodo.Attributes["Total"].Value = Total.ToString();
+                            double Total = Convert.ToDouble(row["Importe"]) - (Convert.ToDouble(row["TotalImpuestosRetenidos"]) + Convert.ToDouble(row["TotalOtrasDeducciones"]));
+                            nodo.Attributes["Total"].Value = Math.Round(Total, 2).ToString();
                         }
                         if (nodo.Attributes["Fecha"] != null)
                         {
@@ -278,8 +278,8 @@ namespace Generar_XML_de_Nomina.Clases
                     {
                         if (nodoComprobante_Conceptos.Attributes["Total"] != null)
                         {
-                            double Total = Convert.ToDouble(row["TotalImpuestosRetenidos"]) + Convert.ToDouble(row["TotalOtrasDeducciones"]);
-                            nodoComprobante_Conceptos.Attributes["Total"].Value = Total.ToString();
+                            double Total = Convert.ToDouble(row["Importe"]) - (Convert.ToDouble(row["TotalImpuestosRetenidos"]) + Convert.ToDouble(row["TotalOtrasDeducciones"]));
+                            nodoComprobante_Conceptos.Attributes["Total"].Value = Math.Round(Total, 2).ToString();
                         }
                         if (nodoComprobante_Conceptos.Attributes["ValorUnitario"] != null)
                         {

@@ -20,11 +20,11 @@ namespace Generar_XML_de_Nomina.Tests
 
         private const string Nomina12 = "http://www.sat.gob.mx/nomina12";
 
-        // Rfc -> Nombre, TotalPercepciones, its Percepcion nodes, its Deduccion nodes, MontoDiario (as in the rows below).
+        // Rfc -> Nombre, TotalPercepciones, its Percepcion nodes, its Deduccion nodes, MontoDiario, net amount (as in the rows below).
         private static readonly string[][] esperado =
         {
-            new[] { "LOAA800101AB1", "ANA LOPEZ", "5000", "001|P001|Sueldo|4500|500", "002|D002|ISR|400;004|D004|Pension alimenticia|100", "350" },
-            new[] { "PEJB750505CD2", "BENITO PEREZ", "3000", "001|P001|Sueldo|2700|0;019|P019|Horas extra|300|0", "002|D002|ISR|200", "210" },
+            new[] { "LOAA800101AB1", "ANA LOPEZ", "5000", "001|P001|Sueldo|4500|500", "002|D002|ISR|400;004|D004|Pension alimenticia|100", "350", "4500" },
+            new[] { "PEJB750505CD2", "BENITO PEREZ", "3000", "001|P001|Sueldo|2700|0;019|P019|Horas extra|300|0", "002|D002|ISR|200", "210", "2800" },
         };
 
         public GeneradoresTests(Servidor servidor)
@@ -65,7 +65,7 @@ UPDATE imss_emp_movtos_tb SET FolioImss = (SELECT B.folio_imss FROM imss_trabaja
         {
             Apuntar("Configuracion.ini", "directorios", "reporteGeneral");
             Generar((m, l, p) => m.GENERATE_XML_4_0(l, p, "4.0", RfcEmpresa, "601", "ESCUELA KEMPER URGATE", "R1", Certificado, "NOM", "Lote", false));
-            Revisar(Path.Combine(salida, "Lote", "XML"), "ImporteExento", "Importe");
+            Revisar(Path.Combine(salida, "Lote", "XML"), "ImporteExento", "Importe", neto: true);
             // The overtime perception carries its hours, in the payroll namespace.
             var horas = Directory.GetFiles(Path.Combine(salida, "Lote", "XML"), "*.xml").Select(Cargar)
                 .SelectMany(x => x.GetElementsByTagName("nomina12:HorasExtra").Cast<XmlElement>()).Single();
@@ -122,7 +122,7 @@ UPDATE imss_emp_movtos_tb SET FolioImss = (SELECT B.folio_imss FROM imss_trabaja
             Assert.False(Pantalla.ConEtiquetaYBarra((etiqueta, barra) => generador(metodos, etiqueta, barra)), metodos.mensajeError);
         }
 
-        private static void Revisar(string carpeta, string exento, string importe, string pensionados = null)
+        private static void Revisar(string carpeta, string exento, string importe, string pensionados = null, bool neto = false)
         {
             string[] archivos = Directory.GetFiles(carpeta, "*.xml");
             Assert.Equal(2, archivos.Length);
@@ -140,6 +140,7 @@ UPDATE imss_emp_movtos_tb SET FolioImss = (SELECT B.folio_imss FROM imss_trabaja
                 Assert.Equal(fila[3], Lista(xml, "nomina12:Percepcion", "TipoPercepcion", "Clave", "Concepto", "#ImporteGravado", "#" + exento));
                 Assert.Equal(fila[4], Lista(xml, "nomina12:Deduccion", "TipoDeduccion", "Clave", "Concepto", "#" + importe));
                 if (pensionados != null) Assert.Equal(fila[5], Lista(xml, pensionados, "#MontoDiario"));
+                if (neto) Assert.Equal(fila[6] + "|" + fila[6], Lista(xml, "cfdi:Comprobante", "#Total") + "|" + Lista(xml, "cfdi:Concepto", "#Total"));
                 // Every nomina12 element, the added ones too, is in the payroll namespace.
                 Assert.All(xml.GetElementsByTagName("*").Cast<XmlElement>().Where(e => e.Prefix == "nomina12"), e => Assert.Equal(Nomina12, e.NamespaceURI));
             }
