@@ -77,6 +77,7 @@ namespace Generar_XML_de_Nomina.Clases
                 foreach (DataRow ItemXML in dtRecibosXML.Rows)
                 {
                     estatusTrasladoIEPS = false;
+                    insertaPercepciones = false;
 
                     noArchivo++;
 

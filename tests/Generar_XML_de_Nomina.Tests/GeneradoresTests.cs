@@ -81,6 +81,11 @@ UPDATE imss_emp_movtos_tb SET FolioImss = (SELECT B.folio_imss FROM imss_trabaja
             Apuntar(@"Finiquitos\ConfiguracionFiniquitosCFDI.ini", "Rutas", "CarpetaFiniquito");
             Generar((m, l, p) => m.GENERATE_Finiquito_XML_4_0(l, p, "4.0", RfcEmpresa, "601", "ESCUELA KEMPER URGATE", "R1", Certificado, "FIN", "Lote", false));
             Revisar(Path.Combine(salida, "Lote", "Timbrado"), "ImporteExento", "Importe");
+            // Ana, with a severance, comes first; Benito, with neither a severance nor perception lines, loses TotalExento="0.00".
+            servidor.Consultar("DELETE FROM imss_emp_movtos_tb WHERE Observaciones = 'PEJB750505HDFRRN02' AND TipoPercepcion <> ''");
+            Generar((m, l, p) => m.GENERATE_Finiquito_XML_4_0(l, p, "4.0", RfcEmpresa, "601", "ESCUELA KEMPER URGATE", "R1", Certificado, "FIN", "Lote2", false));
+            var benito = Directory.GetFiles(Path.Combine(salida, "Lote2", "Timbrado"), "*.xml").Select(Cargar).Single(x => Nodo(x, "cfdi:Receptor").GetAttribute("Rfc") == "PEJB750505CD2");
+            Assert.False(Nodo(benito, "nomina12:Percepciones").HasAttribute("TotalExento"));
         }
 
         [Fact]
