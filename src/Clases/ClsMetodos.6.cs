@@ -523,22 +523,22 @@ namespace Generar_XML_de_Nomina.Clases
                     QuitarAtributo(rutaArchivo, noArchivo.ToString(), "Complemento", tipoDeduccionISR,false,false, false, false, false);
 
                     totales_percepciones = total_otrosPagos + neto_pdf;
-                    if (neto_XML != totales_percepciones)
+                    if (Math.Round(neto_XML, 2) != Math.Round(totales_percepciones, 2))
                     {
                         descripcionError = "ISR en Retenciones - isr Detalle != isr Nodo Total";
                         dtErrores.Rows.Add(noEmpleadoError, descripcionError, "XML - SAT");
                     }
-                    if (total_percepcionesExcento != totales_percepciones)
+                    if (Math.Round(total_percepcionesExcento, 2) != Math.Round(totales_percepciones, 2))
                     {
                         descripcionError = "ISR en Deducciones - isr Detalle != isr Nodo Total";
                         dtErrores.Rows.Add(noEmpleadoError, descripcionError, "XML - SAT");
                     }
-                    if (total_percepcionesGravado != totales_percepciones)
+                    if (Math.Round(total_percepcionesGravado, 2) != Math.Round(totales_percepciones, 2))
                     {
                         descripcionError = "ISR en Recivos - isr RenNomina != isr CFDI";
                         dtErrores.Rows.Add(noEmpleadoError, descripcionError, "XML - SAT");
                     }
-                    if (total_impuestosRetenidos != total_isr)
+                    if (Math.Round(total_impuestosRetenidos, 2) != Math.Round(total_isr, 2))
                     {
                         descripcionError = "ISR en Cuotas - isr diponible != isr CFDI";
                         dtErrores.Rows.Add(noEmpleadoError, descripcionError, "XML - SAT");

@@ -900,25 +900,25 @@ namespace Generar_XML_de_Nomina.Clases
                     //Validación de consistencia de los datos
                     vlrTXmlTotalPercep = vlrTXmlTotalPercepGravados + vlrTXmlTotalPercepExentos;
 
-                    if (vlrTXmlTotalDeducciones != vlrTXmlTotalPercep)
+                    if (Math.Round(vlrTXmlTotalDeducciones, 2) != Math.Round(vlrTXmlTotalPercep, 2))
                     {                        
                         estErr = StringResources.Strings.Get(54816);
                         dtErrores.Rows.Add(nombreCompleto, estErr, StringResources.Strings.Get(55044));
                     }
 
-                    if (vlrTXmlTotalDeducParaPercepGravadas != vlrTXmlTotalPercep)
+                    if (Math.Round(vlrTXmlTotalDeducParaPercepGravadas, 2) != Math.Round(vlrTXmlTotalPercep, 2))
                     {
                         estErr = StringResources.Strings.Get(55088);
                         dtErrores.Rows.Add(nombreCompleto, estErr, StringResources.Strings.Get(55044));
                     }
 
-                    if (vlrTXmlTotalDeducParaPercepExentas != vlrTXmlTotalPercep)
+                    if (Math.Round(vlrTXmlTotalDeducParaPercepExentas, 2) != Math.Round(vlrTXmlTotalPercep, 2))
                     {
                         estErr = StringResources.Strings.Get(55358);
                         dtErrores.Rows.Add(nombreCompleto, estErr, StringResources.Strings.Get(55044));
                     }
 
-                    if (vlrTXAttrTotalDedu != vlrTXAttrTotalImpRetenidos)
+                    if (Math.Round(vlrTXAttrTotalDedu, 2) != Math.Round(vlrTXAttrTotalImpRetenidos, 2))
                     {
                         estErr = StringResources.Strings.Get(55616);
                         dtErrores.Rows.Add(nombreCompleto, estErr, StringResources.Strings.Get(55044));
