@@ -270,6 +270,7 @@ namespace Generar_XML_de_Nomina.Clases
                             tabla.AppendLine("bitacora_errores_tb");
                             string insercion = "INSERT INTO " + tabla.ToString().Trim() + " (" + campos.ToString().Trim() + ") SELECT '{0}','{1}','{2}'";
 
+                            noContrato = 0;
                             foreach (DataRow dr in dtErroresBitacora.Rows)
                             {
                                 noContrato += 1;
@@ -281,7 +282,7 @@ namespace Generar_XML_de_Nomina.Clases
                                         Convert.ToString(dr["mensaje_error"]).Replace("'", "''")));
                                 }
 
-                                if (noContrato == 900 || noContrato == dtErroresBitacora.Rows.Count)
+                                if (noContrato == 900 || dr == dtErroresBitacora.Rows[dtErroresBitacora.Rows.Count - 1])
                                 {
                                     lsListaBitacoraErrores.Add(query.ToString());
                                     query.Clear();

@@ -114,6 +114,20 @@ UPDATE imss_emp_movtos_tb SET FolioImss = (SELECT B.folio_imss FROM imss_trabaja
             Assert.Equal(new object[] { "PEJB750505HDFRRN02", "ISR en Cuotas - isr diponible != isr CFDI", "XML - SAT" }, ((System.Data.DataRow)Assert.Single(bitacora.Rows)).ItemArray);
         }
 
+        [Fact]
+        public void Mas_de_900_errores_quedan_todos_en_bitacora_errores_tb()
+        {
+            // 2 employees doubled 7 times: 256 receipts whose totals and ISR do not match, four errors each (900 + 124).
+            string columnas = "IDEMPRESA, IDTIPONOMINA, NoEmpleado, CURP, NOMBRE, RFC, FechaInicioRelLaboral, FechaPago, FechaInicialPago, FechaFinalPago, " +
+                "NumDiasPagados, TotalPercepciones, TotalPercepcionesG, TotalSueldos, TotalGravado, TotalExento, TotalOtrosPagos, Importe, Total, Descuento, " +
+                "dIMPORTE_HE, TotalDeducciones, TotalImpuestosRetenidos, TotalOtrasDeducciones, TotalDeduccionGravado, TotalDeduccionExento, folio_imss";
+            servidor.Consultar("UPDATE rp_hist_movtos_tb SET TotalImpuestosRetenidos = 250, TotalPercepciones = 1" + string.Concat(Enumerable.Repeat(
+                " INSERT INTO rp_hist_movtos_tb (" + columnas + ") SELECT " + columnas + " FROM rp_hist_movtos_tb", 7)));
+            Apuntar("Configuracion.ini", "directorios", "reporteGeneral");
+            Generar((m, l, p) => { p.Maximum = 256; return m.GENERATE_XML_4_0(l, p, "4.0", RfcEmpresa, "601", "ESCUELA KEMPER URGATE", "R1", Certificado, "NOM", "Lote", false); });
+            Assert.Equal(1024, servidor.Consultar("SELECT id_bitacora FROM bitacora_errores_tb").Rows.Count);
+        }
+
         // Points the generator's output folder (an INI value beside the runner) at this test's folder.
         private void Apuntar(string ini, string seccion, string clave)
         {
