@@ -229,7 +229,7 @@ namespace Generar_XML_de_Nomina.Clases
                                             case 5:
                                             case 6:
                                                 //Validar si la celda fecha es fecha o numero
-                                                if (!infoBD.All(char.IsDigit))
+                                                if (infoBD.Length == 0 || !infoBD.All(char.IsDigit))
                                                 {
                                                     if (infoBD.Trim().Length > 0)
                                                     {

@@ -173,6 +173,7 @@ namespace Generar_XML_de_Nomina.Tests
                     new object[] { "2", "2", "o'brien", "y", "Captura", "0", "1", "0", "0", "1" } });
                 var timbrar = paquete.Workbook.Worksheets.Add("Timbrar");
                 timbrar.Cells[2, 1].LoadFromArrays(new[] { new object[] { "1", "CURP", "RFC", 45000, "2024-01-31", "2024-01-15" } });
+                paquete.Workbook.Worksheets.Add("Timbrar sin fecha").Cells[2, 1].LoadFromArrays(new[] { new object[] { "2", "CURP", "RFC", "2024-01-31", "", "2024-01-15" } });
                 paquete.SaveAs(new FileInfo(ruta));
             }
             var metodos = new ClsMetodos();
@@ -187,6 +188,8 @@ namespace Generar_XML_de_Nomina.Tests
 
                 Assert.True(importar("timbrar", 6, "Timbrar"));
                 Assert.Equal("datoInvalidoColumnaD", metodos.mensajeError);
+                importar("timbrar", 6, "Timbrar sin fecha");
+                Assert.DoesNotContain("datoInvalido", metodos.mensajeError);
 
                 Assert.True(importar("LOGIN", 10, "Empleados"));
                 Assert.StartsWith("El Excel seleccionado no cuenta con una hoja de Empleados", metodos.mensajeError);
