@@ -18,11 +18,14 @@ namespace Generar_XML_de_Nomina.Clases
                 SELECT_AccesoA();
                 if (servidor.Trim().Length >0 && usuario.Trim().Length > 0 && password.Trim().Length > 0)
                 {
-                    con = SELECT_ConexionSQL(password, usuario, "generarXML", servidor);
+                    con = SELECT_ConexionSQL(password, usuario, "master", servidor);
                     if (con != null && con.State == ConnectionState.Open)
                     {
 
                         query.AppendLine("IF NOT EXISTS(SELECT name FROM sys.databases WHERE name = 'generarXML') CREATE DATABASE generarXML;");
+                        this.setQuery(query.ToString(), con);
+                        query.Clear();
+                        con.Open();
                         query.AppendLine("USE generarXML;");
                         query.AppendLine("IF NOT EXISTS (SELECT * FROM sys.objects WHERE object_id = OBJECT_ID(N'[dbo].[BASE_INFOEXCEL]') AND type in (N'U')) BEGIN CREATE TABLE [dbo].[BASE_INFOEXCEL]([C1] [varchar](500) NULL, [C2] [varchar](500) NULL, [C3] [varchar](500) NULL, [C4] [varchar](500) NULL, [C5] [varchar](500) NULL  );;END;");
                         query.AppendLine("UPDATE BASE_INFOEXCEL SET C3 = '20' WHERE C2 = 'NRPatronal' ");
