@@ -346,10 +346,16 @@ namespace Generar_XML_de_Nomina.Clases
         {
             //Conversión del archivo a .xlsx            
             var excel = new Excel.Application();//COM                        
-            Excel.Workbook wb = excel.Workbooks.Open(ruta);//Ruta del archivo a importar  
-            wb.SaveAs(ruta + "x", Excel.XlFileFormat.xlOpenXMLWorkbook);
-            wb.Close();
-            excel.Quit();
+            try
+            {
+                Excel.Workbook wb = excel.Workbooks.Open(ruta);//Ruta del archivo a importar  
+                wb.SaveAs(ruta + "x", Excel.XlFileFormat.xlOpenXMLWorkbook);
+                wb.Close();
+            }
+            finally
+            {
+                excel.Quit();
+            }
             return ruta + "x";
         }
 
