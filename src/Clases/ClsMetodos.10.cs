@@ -26,6 +26,7 @@ namespace Generar_XML_de_Nomina.Clases
             //Variable para leer el archivo original
             StreamReader sr2 = new StreamReader(rutaReciboXML);
             string archivoViejo = sr2.ReadToEnd();
+            sr2.Close();
           
             //Validar si existe archivo
             if (File.Exists(rutaCarpeta + rutaAguardarArchivo))
