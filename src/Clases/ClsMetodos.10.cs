@@ -176,7 +176,7 @@ namespace Generar_XML_de_Nomina.Clases
                 FileInfo fileInfo = new FileInfo(@ruta);
 
                 //Carga el excel en una tabla
-                ExcelPackage package = new ExcelPackage(fileInfo);
+                using ExcelPackage package = new ExcelPackage(fileInfo);
 
                 ExcelWorksheet worksheet = null;
                 worksheet = package.Workbook.Worksheets[pestaña];
@@ -406,7 +406,7 @@ namespace Generar_XML_de_Nomina.Clases
 
                                 prossReg++;
                                 //Se muestra el proceso
-                                pbProcessBar.Invoke(new MethodInvoker(delegate () { pbProcessBar.Increment(prossReg); }));
+                                pbProcessBar.Invoke(new MethodInvoker(delegate () { pbProcessBar.Value = prossReg; }));
                             }
                         }                        
                     }
