@@ -338,7 +338,7 @@ namespace Generar_XML_de_Nomina.Clases
             {
                 formatoFecha = "yyyy/MM/dd";
             }
-            con.Close();
+            if (con != null) { con.Close(); }
             return formatoFecha;
         }
 

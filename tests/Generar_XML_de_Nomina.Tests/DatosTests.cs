@@ -252,5 +252,18 @@ namespace Generar_XML_de_Nomina.Tests
                 "INSERT INTO PAR_USUARIOS (NOMBRE_USUARIO, FORMATO_FECHA) VALUES ('ADMON', '" + formatoSql + "')");
             Assert.Equal(formato, new ClsMetodos().getFormatoFechaSql());
         }
+
+        [Fact]
+        public void getFormatoFechaSql_sin_servidor_da_su_error()
+        {
+            Servidor.EscribirConfig("127.0.0.1," + Servidor.PuertoLibre());
+            var metodos = new ClsMetodos();
+            string formato = null;
+            var fallo = Record.Exception(() => formato = metodos.getFormatoFechaSql());
+            Servidor.EscribirConfig("127.0.0.1," + servidor.Puerto);
+            Assert.Null(fallo);
+            Assert.Equal("", formato);
+            Assert.True(metodos.estatusError);
+        }
     }
 }
