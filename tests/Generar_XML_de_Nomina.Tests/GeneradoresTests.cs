@@ -117,7 +117,8 @@ UPDATE imss_emp_movtos_tb SET FolioImss = (SELECT B.folio_imss FROM imss_trabaja
         [Fact]
         public void Mas_de_900_errores_quedan_todos_en_bitacora_errores_tb()
         {
-            // 2 employees doubled 7 times: 256 receipts whose totals and ISR do not match, four errors each (900 + 124).
+            // 2 employees doubled 7 times: 256 receipts whose totals and ISR do not match, four errors each (900 + 124);
+            // the generator moves the bar one step per receipt, so the bar's maximum is the receipts' count.
             string columnas = "IDEMPRESA, IDTIPONOMINA, NoEmpleado, CURP, NOMBRE, RFC, FechaInicioRelLaboral, FechaPago, FechaInicialPago, FechaFinalPago, " +
                 "NumDiasPagados, TotalPercepciones, TotalPercepcionesG, TotalSueldos, TotalGravado, TotalExento, TotalOtrosPagos, Importe, Total, Descuento, " +
                 "dIMPORTE_HE, TotalDeducciones, TotalImpuestosRetenidos, TotalOtrasDeducciones, TotalDeduccionGravado, TotalDeduccionExento, folio_imss";
