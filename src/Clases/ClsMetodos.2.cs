@@ -48,6 +48,11 @@ namespace Generar_XML_de_Nomina.Clases
                             query.AppendLine(" INNER JOIN TIPO_REGIMEN_RELACIONADA R ON (CONFIGURACION_EMPRESA.IDTIPOREGIMEN=R.IDTIPOREGIMEN) ");
                         }
 
+                        if (IDEmpresa.Trim().Length > 0)
+                        {
+                            query.AppendLine(" WHERE CONFIGURACION_EMPRESA.IDEMPRESA='" + EscaparTexto(IDEmpresa) + "' ");
+                        }
+
                         dtConfigEmpresa = getSelectQueryDataTable(query.ToString(), con);
                     }
                     else

@@ -101,6 +101,10 @@ namespace Generar_XML_de_Nomina.Tests
 
             empresa = metodos.SELECT_ConfiguracionEmpresa("1", "").Rows.Cast<DataRow>().Single();
             Assert.Equal("Diurna", empresa["DESCRIPCION"]);
+
+            servidor.Consultar("INSERT INTO CONFIGURACION_EMPRESA (IDEMPRESA, IDTIPONOMINA, IDTIPOJORNADA, IDTIPOREGIMEN) VALUES ('E2', 1, 1, 1)");
+            Assert.False(metodos.INSERT_UPDATE_ConfiguracionEmpresa("E2", "Zacatecas", "/tmp/zacatecas", "rh@zacatecas.mx"), metodos.mensajeError);
+            Assert.Equal("Zacatecas", metodos.SELECT_ConfiguracionEmpresa("1", "E2").Rows.Cast<DataRow>().Single()["NMEMPRESA"]);
         }
 
         [Fact]
