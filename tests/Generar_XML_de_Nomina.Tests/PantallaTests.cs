@@ -102,6 +102,18 @@ namespace Generar_XML_de_Nomina.Tests
         }
 
         [Fact]
+        public void Timbrar_lista_tambien_los_recibos_pendientes_de_otra_fecha_y_sociedad()
+        {
+            servidor.Consultar("INSERT INTO BITACORA_GENERACION_NOMINA (NOMBRE_RECIBO, NO_CONTRATO, CORREO, FECHA_INICIO_RELACION_LABORAL, NOMBRE_SOCIEDAD, GENERADO, TIMBRADO) " +
+                "VALUES ('3100.00', 'D4', 'dora@kemper.mx', '01-02-2024', 'Escuela Kemper Urgate', 1, 0)");
+            Abrir();
+            Timbrar();
+
+            Assert.Equal(new object[] { "ana@kemper.mx", "benito@kemper.mx", "dora@kemper.mx" },
+                Rejilla.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["cCorreo"].Value).OrderBy(c => c));
+        }
+
+        [Fact]
         public void Timbrar_sin_empresa_pide_seleccionarla()
         {
             Abrir();
