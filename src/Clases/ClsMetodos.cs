@@ -372,6 +372,11 @@ namespace Generar_XML_de_Nomina.Clases
                     query.AppendLine("");
                     setQuery(query.ToString(), con);
                 }
+                else
+                {
+                    mensajeError = "ERROR AL CONECTAR";
+                    estatusError = true;
+                }
             }
             catch (Exception ex)
             {
@@ -466,6 +471,11 @@ namespace Generar_XML_de_Nomina.Clases
                                 }
                             }
                         }
+                    }
+                    else
+                    {
+                        mensajeError = "ERROR AL CONECTAR";
+                        estatusError = true;
                     }
                 }
 

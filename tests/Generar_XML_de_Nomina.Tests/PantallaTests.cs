@@ -114,6 +114,26 @@ namespace Generar_XML_de_Nomina.Tests
         }
 
         [Fact]
+        public void Timbrar_e_importar_correos_sin_base_de_datos_en_la_configuracion_dan_error()
+        {
+            string excel = Path.Combine(recibos, "correos.xlsx");
+            using (var paquete = new ExcelPackage())
+            {
+                paquete.Workbook.Worksheets.Add("Correos").Cells[2, 1].LoadFromArrays(new[] { new object[] { "A1", "ana@correo.mx" } });
+                paquete.SaveAs(new FileInfo(excel));
+            }
+            Servidor.EscribirConfig("127.0.0.1," + servidor.Puerto, "");
+            Pantalla.ConEtiquetaYBarra((etiqueta, barra) =>
+            {
+                Assert.True(new ClsMetodos().SELECT_ExcelCorreos(excel, barra));
+                var metodos = new ClsMetodos();
+                metodos.IMPORT_Recibos(recibos, barra);
+                Assert.True(metodos.estatusError);
+                return true;
+            });
+        }
+
+        [Fact]
         public void Timbrar_sin_empresa_pide_seleccionarla()
         {
             Abrir();
