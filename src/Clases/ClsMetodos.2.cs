@@ -186,14 +186,14 @@ namespace Generar_XML_de_Nomina.Clases
         {
             try
             {
-                MailMessage message = new MailMessage();
+                using MailMessage message = new MailMessage();
                 message.From = new MailAddress("notificaciones@correo.example");
                 message.To.Add("notificaciones@correo.example");
                 message.Subject = "XML PRUEBA";
                 message.Body = "Hola esto es una prueba";
                 message.IsBodyHtml = true;
                 message.Priority = MailPriority.Normal;
-                SmtpClient clienteSTMP = new SmtpClient("smtp.gmail.com");
+                using SmtpClient clienteSTMP = new SmtpClient("smtp.gmail.com");
                 clienteSTMP.Port = 587;
                 clienteSTMP.Credentials = new NetworkCredential("notificaciones@correo.example", "<SMTP_PASSWORD>", "<SMTP_DOMAIN>");
                 clienteSTMP.EnableSsl = true;
@@ -211,13 +211,13 @@ namespace Generar_XML_de_Nomina.Clases
 
             try
             {
-                MailMessage mail = new MailMessage();
+                using MailMessage mail = new MailMessage();
                 mail.From = new MailAddress(correo);
                 mail.To.Add(correo);
                 mail.Subject = "Test de Correo";
                 mail.IsBodyHtml = true;
 
-                SmtpClient smtp = new SmtpClient();
+                using SmtpClient smtp = new SmtpClient();
 
                 smtp.Host = servidor;
                 smtp.Port = puerto;

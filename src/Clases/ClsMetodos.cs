@@ -144,7 +144,7 @@ namespace Generar_XML_de_Nomina.Clases
             bool x = false;
             try
             {
-                SmtpClient SmtpServer = new SmtpClient();
+                using SmtpClient SmtpServer = new SmtpClient();
                 SmtpServer.Host = servidor;
                 SmtpServer.Port = puerto;
                 SmtpServer.UseDefaultCredentials = false;
@@ -157,7 +157,7 @@ namespace Generar_XML_de_Nomina.Clases
 
                 foreach (DataRow dr in drRecibosEmpleado)
                 {
-                    MailMessage mail = new MailMessage();
+                    using MailMessage mail = new MailMessage();
                     mail.From = new MailAddress(correo);
                     if (opcion.Equals("RH"))
                     {
@@ -238,6 +238,7 @@ namespace Generar_XML_de_Nomina.Clases
 
         public bool GENERATE_PDF(DataRow[] recibosNomina)
         {
+            estatusError = false;
             try
             {
                 var cef = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + @"\Nuget";
@@ -270,7 +271,7 @@ namespace Generar_XML_de_Nomina.Clases
                     archivoPDFGenerado.Close();
                     }
                 }
-                archivoPDFGenerado.Close();
+                archivoPDFGenerado?.Close();
             }
             catch (Exception ex)
             {
@@ -282,6 +283,7 @@ namespace Generar_XML_de_Nomina.Clases
 
         public DataTable IMPORT_Recibos(string rutaRecibosTimbrado,ProgressBar pbProceso)
         {
+            estatusError = false;
             try
             {
                 query.Clear();
@@ -313,6 +315,8 @@ namespace Generar_XML_de_Nomina.Clases
 
                     doc = new XmlDocument();
                     doc.Load(rutaRecibosTimbrado + @"\" + Recibo.Name);
+                    NoEmpleado = "";
+                    Nombre = "";
                     XmlNodeList lista = doc.SelectNodes("/*[local-name()='Comprobante']");
 
                     foreach (XmlNode nodo in lista)
@@ -412,7 +416,7 @@ namespace Generar_XML_de_Nomina.Clases
                     ruta = Convertx(ruta);
                 }
 
-                ExcelPackage ep = new ExcelPackage(new FileInfo(ruta));
+                using ExcelPackage ep = new ExcelPackage(new FileInfo(ruta));
 
                 var worksheet = ep.Workbook.Worksheets[1];
                 if (worksheet != null)
