@@ -367,8 +367,7 @@ namespace Generar_XML_de_Nomina.Clases
                     query.AppendLine("SELECT 0 AS cheque,IDRECIBO,NOMBRE_RECIBO AS nombre,NO_CONTRATO,RFC,CORREO,XML_NOMINA,PDF_COMPLETO,");
                     query.AppendLine("CONVERT(VARCHAR(10),FECHA_INICIO_RELACION_LABORAL,105) AS FECHADESDE,NOMBRE_SOCIEDAD,RFC,CURP,SALARIO_DIARIO_F");
                     query.AppendLine("FROM BITACORA_GENERACION_NOMINA WITH (NOLOCK)");
-                    query.AppendLine("WHERE");
-                    query.AppendLine("GENERADO = 1 AND TIMBRADO = 0"); 
+                    query.AppendLine("WHERE GENERADO = 1 AND TIMBRADO = 0"); 
 
                     dtRecibosNomina = getSelectQueryDataTableNoCerrarCon(query.ToString(), con);
 

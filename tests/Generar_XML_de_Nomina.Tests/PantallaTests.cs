@@ -123,14 +123,21 @@ namespace Generar_XML_de_Nomina.Tests
                 paquete.SaveAs(new FileInfo(excel));
             }
             Servidor.EscribirConfig("127.0.0.1," + servidor.Puerto, "");
-            Pantalla.ConEtiquetaYBarra((etiqueta, barra) =>
+            try
             {
-                Assert.True(new ClsMetodos().SELECT_ExcelCorreos(excel, barra));
-                var metodos = new ClsMetodos();
-                metodos.IMPORT_Recibos(recibos, barra);
-                Assert.True(metodos.estatusError);
-                return true;
-            });
+                Pantalla.ConEtiquetaYBarra((etiqueta, barra) =>
+                {
+                    Assert.True(new ClsMetodos().SELECT_ExcelCorreos(excel, barra));
+                    var metodos = new ClsMetodos();
+                    metodos.IMPORT_Recibos(recibos, barra);
+                    Assert.True(metodos.estatusError);
+                    return true;
+                });
+            }
+            finally
+            {
+                Servidor.EscribirConfig("127.0.0.1," + servidor.Puerto);
+            }
         }
 
         [Fact]
