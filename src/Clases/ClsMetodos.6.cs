@@ -37,7 +37,7 @@ namespace Generar_XML_de_Nomina.Clases
                 string archivoEstructuraSAT_4_0 = Path.GetDirectoryName(Application.ExecutablePath) + @"\SAT_XSD\cfdv40.xml";
                 directorioExcel = objini.IniReadValue("directorios", "reporteGeneral");
                 lblProceso.Invoke((MethodInvoker)delegate { lblProceso.Text = "  ACTUALIZANDO EXCEL..."; });
-                pbProcessBar.Invoke((MethodInvoker)delegate { pbProcessBar.Value = 0; });
+                pbProcessBar.Invoke((MethodInvoker)delegate { pbProcessBar.Value = 0; pbProcessBar.Maximum = dtRecibosXML.Rows.Count; });
                 if (!Directory.Exists(directorioExcel + @"\" + archivoExcel + @"\XML"))
                 {
                     Directory.CreateDirectory(directorioExcel + @"\" + archivoExcel + "\\XML");

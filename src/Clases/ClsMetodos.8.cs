@@ -53,6 +53,7 @@ namespace Generar_XML_de_Nomina.Clases
                 pbProcessBar.Invoke(new MethodInvoker(delegate ()
                 {
                     pbProcessBar.Value = 0;
+                    pbProcessBar.Maximum = dtRecibosXML.Rows.Count;
                 }));
 
                 if (!System.IO.Directory.Exists(strRutaConsulta + "\\" + archivoExcel + "\\XML\\"))

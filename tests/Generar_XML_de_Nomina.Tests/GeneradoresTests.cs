@@ -118,14 +118,14 @@ UPDATE imss_emp_movtos_tb SET FolioImss = (SELECT B.folio_imss FROM imss_trabaja
         public void Mas_de_900_errores_quedan_todos_en_bitacora_errores_tb()
         {
             // 2 employees doubled 7 times: 256 receipts whose totals and ISR do not match, four errors each (900 + 124);
-            // the generator moves the bar one step per receipt, so the bar's maximum is the receipts' count.
+            // more receipts than a new progress bar's maximum (100), which the generator sets to the receipts' count.
             string columnas = "IDEMPRESA, IDTIPONOMINA, NoEmpleado, CURP, NOMBRE, RFC, FechaInicioRelLaboral, FechaPago, FechaInicialPago, FechaFinalPago, " +
                 "NumDiasPagados, TotalPercepciones, TotalPercepcionesG, TotalSueldos, TotalGravado, TotalExento, TotalOtrosPagos, Importe, Total, Descuento, " +
                 "dIMPORTE_HE, TotalDeducciones, TotalImpuestosRetenidos, TotalOtrasDeducciones, TotalDeduccionGravado, TotalDeduccionExento, folio_imss";
             servidor.Consultar("UPDATE rp_hist_movtos_tb SET TotalImpuestosRetenidos = 250, TotalPercepciones = 1" + string.Concat(Enumerable.Repeat(
                 " INSERT INTO rp_hist_movtos_tb (" + columnas + ") SELECT " + columnas + " FROM rp_hist_movtos_tb", 7)));
             Apuntar("Configuracion.ini", "directorios", "reporteGeneral");
-            Generar((m, l, p) => { p.Maximum = 256; return m.GENERATE_XML_4_0(l, p, "4.0", RfcEmpresa, "601", "ESCUELA KEMPER URGATE", "R1", Certificado, "NOM", "Lote", false); });
+            Generar((m, l, p) => m.GENERATE_XML_4_0(l, p, "4.0", RfcEmpresa, "601", "ESCUELA KEMPER URGATE", "R1", Certificado, "NOM", "Lote", false));
             Assert.Equal(1024, servidor.Consultar("SELECT id_bitacora FROM bitacora_errores_tb").Rows.Count);
         }
 
