@@ -768,6 +768,7 @@ namespace Generar_XML_de_Nomina.Clases
                             percepcion.SetAttribute(StringResources.Strings.Get(54624), string.Format(StringResources.Strings.Get(7428), rowPercepcion[StringResources.Strings.Get(54624)]));
 
                             nodoPercepciones.AppendChild(percepcion);
+                            tienePercepciones = true;
                         }
                     }
 
