@@ -181,129 +181,129 @@ namespace Generar_XML_de_Nomina.Clases
                     con = this.SELECT_ConexionSQL(password, usuario, base_datos, servidor);
                     if (con != null && con.State == ConnectionState.Open)
                     {
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(41804));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(41836));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(41862));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(41908));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(41942));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(41988));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(42058));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(42124));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(42160));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(42210));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(42252));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(42302));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(42354));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(42408));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(42456));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(42504));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(42556));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(42594));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(42634));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(42684));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(42736));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(42784));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(42826));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(42890));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(42942));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(42986));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(43018));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(43062));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(43104));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(43146));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(43188));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(43234));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(43278));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(43318));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(43380));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(43436));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(43480));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(43522));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(43566));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(43610));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(43736));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(43872));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(43950));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(44032));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(44102));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(44148));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(44198));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(44238));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(44304));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(44366));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(44400));
+                        campos.AppendLine(StringResources.Strings.Get(41804));
+                        campos.AppendLine(StringResources.Strings.Get(41836));
+                        campos.AppendLine(StringResources.Strings.Get(41862));
+                        campos.AppendLine(StringResources.Strings.Get(41908));
+                        campos.AppendLine(StringResources.Strings.Get(41942));
+                        campos.AppendLine(StringResources.Strings.Get(41988));
+                        campos.AppendLine(StringResources.Strings.Get(42058));
+                        campos.AppendLine(StringResources.Strings.Get(42124));
+                        campos.AppendLine(StringResources.Strings.Get(42160));
+                        campos.AppendLine(StringResources.Strings.Get(42210));
+                        campos.AppendLine(StringResources.Strings.Get(42252));
+                        campos.AppendLine(StringResources.Strings.Get(42302));
+                        campos.AppendLine(StringResources.Strings.Get(42354));
+                        campos.AppendLine(StringResources.Strings.Get(42408));
+                        campos.AppendLine(StringResources.Strings.Get(42456));
+                        campos.AppendLine(StringResources.Strings.Get(42504));
+                        campos.AppendLine(StringResources.Strings.Get(42556));
+                        campos.AppendLine(StringResources.Strings.Get(42594));
+                        campos.AppendLine(StringResources.Strings.Get(42634));
+                        campos.AppendLine(StringResources.Strings.Get(42684));
+                        campos.AppendLine(StringResources.Strings.Get(42736));
+                        campos.AppendLine(StringResources.Strings.Get(42784));
+                        campos.AppendLine(StringResources.Strings.Get(42826));
+                        campos.AppendLine(StringResources.Strings.Get(42890));
+                        campos.AppendLine(StringResources.Strings.Get(42942));
+                        campos.AppendLine(StringResources.Strings.Get(42986));
+                        campos.AppendLine(StringResources.Strings.Get(43018));
+                        campos.AppendLine(StringResources.Strings.Get(43062));
+                        campos.AppendLine(StringResources.Strings.Get(43104));
+                        campos.AppendLine(StringResources.Strings.Get(43146));
+                        campos.AppendLine(StringResources.Strings.Get(43188));
+                        campos.AppendLine(StringResources.Strings.Get(43234));
+                        campos.AppendLine(StringResources.Strings.Get(43278));
+                        campos.AppendLine(StringResources.Strings.Get(43318));
+                        campos.AppendLine(StringResources.Strings.Get(43380));
+                        campos.AppendLine(StringResources.Strings.Get(43436));
+                        campos.AppendLine(StringResources.Strings.Get(43480));
+                        campos.AppendLine(StringResources.Strings.Get(43522));
+                        campos.AppendLine(StringResources.Strings.Get(43566));
+                        campos.AppendLine(StringResources.Strings.Get(43610));
+                        campos.AppendLine(StringResources.Strings.Get(43736));
+                        campos.AppendLine(StringResources.Strings.Get(43872));
+                        campos.AppendLine(StringResources.Strings.Get(43950));
+                        campos.AppendLine(StringResources.Strings.Get(44032));
+                        campos.AppendLine(StringResources.Strings.Get(44102));
+                        campos.AppendLine(StringResources.Strings.Get(44148));
+                        campos.AppendLine(StringResources.Strings.Get(44198));
+                        campos.AppendLine(StringResources.Strings.Get(44238));
+                        campos.AppendLine(StringResources.Strings.Get(44304));
+                        campos.AppendLine(StringResources.Strings.Get(44366));
+                        campos.AppendLine(StringResources.Strings.Get(44400));
 
                         if (tipoRecibo.Equals("Pension"))
                         {
-                            campos.AppendLine(StringResources.Strings.qZdWvqGMnV(44454));
-                            campos.AppendLine(StringResources.Strings.qZdWvqGMnV(44616));
-                            campos.AppendLine(StringResources.Strings.qZdWvqGMnV(44742));
-                            campos.AppendLine(StringResources.Strings.qZdWvqGMnV(44860));
-                            campos.AppendLine(StringResources.Strings.qZdWvqGMnV(44986));
-                            campos.AppendLine(StringResources.Strings.qZdWvqGMnV(45096));
+                            campos.AppendLine(StringResources.Strings.Get(44454));
+                            campos.AppendLine(StringResources.Strings.Get(44616));
+                            campos.AppendLine(StringResources.Strings.Get(44742));
+                            campos.AppendLine(StringResources.Strings.Get(44860));
+                            campos.AppendLine(StringResources.Strings.Get(44986));
+                            campos.AppendLine(StringResources.Strings.Get(45096));
                         }
 
                         if (tipoRecibo.Equals("Vacaciones"))
                         {
-                            campos.AppendLine(StringResources.Strings.qZdWvqGMnV(45190));
+                            campos.AppendLine(StringResources.Strings.Get(45190));
                         }
 
-                        tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(45266));
+                        tabla.AppendLine(StringResources.Strings.Get(45266));
 
                         if(!noEmpleado)
                         { 
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(45314));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(45382));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(45430));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(45500));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(45564));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(45644));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(45694));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(45766));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(45814));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(45894));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(45950));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(45994));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(46074));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(46132));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(46178));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(46256));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(46306));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(46394));
+                            tabla.AppendLine(StringResources.Strings.Get(45314));
+                            tabla.AppendLine(StringResources.Strings.Get(45382));
+                            tabla.AppendLine(StringResources.Strings.Get(45430));
+                            tabla.AppendLine(StringResources.Strings.Get(45500));
+                            tabla.AppendLine(StringResources.Strings.Get(45564));
+                            tabla.AppendLine(StringResources.Strings.Get(45644));
+                            tabla.AppendLine(StringResources.Strings.Get(45694));
+                            tabla.AppendLine(StringResources.Strings.Get(45766));
+                            tabla.AppendLine(StringResources.Strings.Get(45814));
+                            tabla.AppendLine(StringResources.Strings.Get(45894));
+                            tabla.AppendLine(StringResources.Strings.Get(45950));
+                            tabla.AppendLine(StringResources.Strings.Get(45994));
+                            tabla.AppendLine(StringResources.Strings.Get(46074));
+                            tabla.AppendLine(StringResources.Strings.Get(46132));
+                            tabla.AppendLine(StringResources.Strings.Get(46178));
+                            tabla.AppendLine(StringResources.Strings.Get(46256));
+                            tabla.AppendLine(StringResources.Strings.Get(46306));
+                            tabla.AppendLine(StringResources.Strings.Get(46394));
                         }
                         else
                         {
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(45314));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(46442));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(45430));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(46514));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(45564));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(46586));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(45694));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(46660));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(45814));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(46732));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(45950));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(45994));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(46812));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(46132));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(46178));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(46894));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(46306));
-                            tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(46968));
+                            tabla.AppendLine(StringResources.Strings.Get(45314));
+                            tabla.AppendLine(StringResources.Strings.Get(46442));
+                            tabla.AppendLine(StringResources.Strings.Get(45430));
+                            tabla.AppendLine(StringResources.Strings.Get(46514));
+                            tabla.AppendLine(StringResources.Strings.Get(45564));
+                            tabla.AppendLine(StringResources.Strings.Get(46586));
+                            tabla.AppendLine(StringResources.Strings.Get(45694));
+                            tabla.AppendLine(StringResources.Strings.Get(46660));
+                            tabla.AppendLine(StringResources.Strings.Get(45814));
+                            tabla.AppendLine(StringResources.Strings.Get(46732));
+                            tabla.AppendLine(StringResources.Strings.Get(45950));
+                            tabla.AppendLine(StringResources.Strings.Get(45994));
+                            tabla.AppendLine(StringResources.Strings.Get(46812));
+                            tabla.AppendLine(StringResources.Strings.Get(46132));
+                            tabla.AppendLine(StringResources.Strings.Get(46178));
+                            tabla.AppendLine(StringResources.Strings.Get(46894));
+                            tabla.AppendLine(StringResources.Strings.Get(46306));
+                            tabla.AppendLine(StringResources.Strings.Get(46968));
                         }
 
                         if (tipoRecibo.Equals("Pension"))
                         {
                             if (!noEmpleado)
                             {
-                                tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(47040));
-                                tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(47142));
+                                tabla.AppendLine(StringResources.Strings.Get(47040));
+                                tabla.AppendLine(StringResources.Strings.Get(47142));
                             }
                             else
                             {
-                                tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(47040));
-                                tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(47190));
+                                tabla.AppendLine(StringResources.Strings.Get(47040));
+                                tabla.AppendLine(StringResources.Strings.Get(47190));
                             }
                         }
 
@@ -353,9 +353,9 @@ namespace Generar_XML_de_Nomina.Clases
                         campos.AppendLine("c3 AS Cantidad, ");
                         campos.AppendLine("c4 AS Total, ");
                         campos.AppendLine("c5 AS Gravable, ");
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(42408));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(47300));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(47474));
+                        campos.AppendLine(StringResources.Strings.Get(42408));
+                        campos.AppendLine(StringResources.Strings.Get(47300));
+                        campos.AppendLine(StringResources.Strings.Get(47474));
                         campos.AppendLine("(SELECT SUM(CAST(c4 AS float)) AS Total FROM BASE_INFOEXCEL WHERE c1 <> 'Descripcion' AND c1 <> ' ' AND c5 = 0 AND c1 NOT IN (SELECT c3 FROM BASE_INFOEXCEL WHERE c2 = 'Total'))TotalBruto, ");
                         campos.AppendLine("(SELECT SUM(CAST(c4 AS float)) AS Total FROM BASE_INFOEXCEL WHERE c1 <> 'Descripcion' AND c1 <> ' ' AND c5 = 1 AND c1 in (SELECT c3 FROM BASE_INFOEXCEL WHERE c2 = 'Total'))TotalNeto");
 
@@ -404,9 +404,9 @@ namespace Generar_XML_de_Nomina.Clases
                     con = this.SELECT_ConexionSQL(password, usuario, base_datos, servidor);
                     if (con != null && con.State == ConnectionState.Open)
                     {
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(47850));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(48048));
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(48242));
+                        campos.AppendLine(StringResources.Strings.Get(47850));
+                        campos.AppendLine(StringResources.Strings.Get(48048));
+                        campos.AppendLine(StringResources.Strings.Get(48242));
 
                         tabla.AppendLine("BASE_INFOEXCEL WHERE c1 <> 'Descripcion' AND c1 <> ' ' AND c1 NOT IN (SELECT c3 FROM BASE_INFOEXCEL WHERE c2 = 'Total')");
 
@@ -453,12 +453,12 @@ namespace Generar_XML_de_Nomina.Clases
                     con = this.SELECT_ConexionSQL(password, usuario, base_datos, servidor);
                     if (con != null && con.State == ConnectionState.Open)
                     {
-                        campos.AppendLine(StringResources.Strings.qZdWvqGMnV(48428));
+                        campos.AppendLine(StringResources.Strings.Get(48428));
 
-                        tabla.AppendLine(StringResources.Strings.qZdWvqGMnV(48576));
+                        tabla.AppendLine(StringResources.Strings.Get(48576));
 
                         where.AppendLine("c5 = 1 AND c1 IN (SELECT c3 FROM BASE_INFOEXCEL WHERE c2 = 'Total') ");
-                        where.AppendLine(StringResources.Strings.qZdWvqGMnV(48618));
+                        where.AppendLine(StringResources.Strings.Get(48618));
 
                         deduccionesEmpleados = this.getSelectQueryString(tabla.ToString(), campos.ToString(), where.ToString(), con);
                     }

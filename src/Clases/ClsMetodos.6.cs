@@ -441,11 +441,11 @@ namespace Generar_XML_de_Nomina.Clases
                         DataRow[] percepcionesEmpleado = null;
                         if (!noEmpleado)
                         {
-                            percepcionesEmpleado = dtRecibosXMLPercepciones.Select(string.Format(StringResources.Strings.qZdWvqGMnV(54426), row["NoReceptor"]));
+                            percepcionesEmpleado = dtRecibosXMLPercepciones.Select(string.Format(StringResources.Strings.Get(54426), row["NoReceptor"]));
                         }
                         else
                         {
-                            percepcionesEmpleado = dtRecibosXMLPercepciones.Select(string.Format(StringResources.Strings.qZdWvqGMnV(54454), row["NoEmpleado"]));
+                            percepcionesEmpleado = dtRecibosXMLPercepciones.Select(string.Format(StringResources.Strings.Get(54454), row["NoEmpleado"]));
                         }
                         XmlNode nodoPercepcionesXML = archivoXML_4_0.SelectSingleNode("/*/*/*/*[local-name()='Percepciones']");
                         XmlElement nodoPercepcion;
@@ -453,30 +453,30 @@ namespace Generar_XML_de_Nomina.Clases
                         foreach (DataRow rowPercepcion in percepcionesEmpleado)
                         {
                             nodoPercepcion = archivoXML_4_0.CreateElement("nomina12", "Percepcion", "http://www.sat.gob.mx/nomina12");
-                            nodoPercepcion.SetAttribute("TipoPercepcion", string.Format(StringResources.Strings.qZdWvqGMnV(7428), rowPercepcion["TipoPercepcion"]));
-                            nodoPercepcion.SetAttribute("ImporteGravado", string.Format(StringResources.Strings.qZdWvqGMnV(7428), rowPercepcion["ImporteGravado"]));
-                            nodoPercepcion.SetAttribute("Concepto", string.Format(StringResources.Strings.qZdWvqGMnV(7428), rowPercepcion["Concepto"]));
-                            nodoPercepcion.SetAttribute("Clave", string.Format(StringResources.Strings.qZdWvqGMnV(7428), rowPercepcion["Clave"]));
-                            nodoPercepcion.SetAttribute("ImporteExento", string.Format(StringResources.Strings.qZdWvqGMnV(7428), rowPercepcion["ImporteExento"]));
+                            nodoPercepcion.SetAttribute("TipoPercepcion", string.Format(StringResources.Strings.Get(7428), rowPercepcion["TipoPercepcion"]));
+                            nodoPercepcion.SetAttribute("ImporteGravado", string.Format(StringResources.Strings.Get(7428), rowPercepcion["ImporteGravado"]));
+                            nodoPercepcion.SetAttribute("Concepto", string.Format(StringResources.Strings.Get(7428), rowPercepcion["Concepto"]));
+                            nodoPercepcion.SetAttribute("Clave", string.Format(StringResources.Strings.Get(7428), rowPercepcion["Clave"]));
+                            nodoPercepcion.SetAttribute("ImporteExento", string.Format(StringResources.Strings.Get(7428), rowPercepcion["ImporteExento"]));
                             nodoPercepcionesXML.AppendChild(nodoPercepcion);
-                            if (rowPercepcion["Concepto"].Equals(StringResources.Strings.qZdWvqGMnV(54656)))
+                            if (rowPercepcion["Concepto"].Equals(StringResources.Strings.Get(54656)))
                             {
                                 DataRow[] horasExtraEmpleado = null;
                                 if (!noEmpleado)
                                 {
-                                    horasExtraEmpleado = dtRecibosXMLHorasExtra.Select(string.Format(StringResources.Strings.qZdWvqGMnV(54426), row["NoReceptor"]));
+                                    horasExtraEmpleado = dtRecibosXMLHorasExtra.Select(string.Format(StringResources.Strings.Get(54426), row["NoReceptor"]));
                                 }
                                 else
                                 {
-                                    horasExtraEmpleado = dtRecibosXMLHorasExtra.Select(string.Format(StringResources.Strings.qZdWvqGMnV(54454), row["NoEmpleado"]));
+                                    horasExtraEmpleado = dtRecibosXMLHorasExtra.Select(string.Format(StringResources.Strings.Get(54454), row["NoEmpleado"]));
                                 }
                                 foreach (DataRow rowHorasExtra in horasExtraEmpleado)
                                 {
                                     nodoHorasExtra = archivoXML_4_0.CreateElement("nomina12", "HorasExtra", "http://www.sat.gob.mx/nomina12");
-                                    nodoHorasExtra.SetAttribute("Dias", string.Format(StringResources.Strings.qZdWvqGMnV(7428), rowHorasExtra["Dias"]));
-                                    nodoHorasExtra.SetAttribute("TipoHoras", string.Format(StringResources.Strings.qZdWvqGMnV(7428), rowHorasExtra["TipoHoras"]));
-                                    nodoHorasExtra.SetAttribute("HorasExtra", string.Format(StringResources.Strings.qZdWvqGMnV(7428), rowHorasExtra["HorasExtra"]));
-                                    nodoHorasExtra.SetAttribute("ImportePagado", string.Format(StringResources.Strings.qZdWvqGMnV(7428), rowHorasExtra["ImportePagado"]));
+                                    nodoHorasExtra.SetAttribute("Dias", string.Format(StringResources.Strings.Get(7428), rowHorasExtra["Dias"]));
+                                    nodoHorasExtra.SetAttribute("TipoHoras", string.Format(StringResources.Strings.Get(7428), rowHorasExtra["TipoHoras"]));
+                                    nodoHorasExtra.SetAttribute("HorasExtra", string.Format(StringResources.Strings.Get(7428), rowHorasExtra["HorasExtra"]));
+                                    nodoHorasExtra.SetAttribute("ImportePagado", string.Format(StringResources.Strings.Get(7428), rowHorasExtra["ImportePagado"]));
                                     nodoPercepcion.AppendChild(nodoHorasExtra);
                                 }
                             }
@@ -489,31 +489,31 @@ namespace Generar_XML_de_Nomina.Clases
                         DataRow[] deduccionesEmpleado = null;
                         if (!noEmpleado)
                         {
-                            deduccionesEmpleado = dtRecibosXMLDeducciones.Select(string.Format(StringResources.Strings.qZdWvqGMnV(54426), row["NoReceptor"]));
+                            deduccionesEmpleado = dtRecibosXMLDeducciones.Select(string.Format(StringResources.Strings.Get(54426), row["NoReceptor"]));
                         }
                         else
                         {
-                            deduccionesEmpleado = dtRecibosXMLDeducciones.Select(string.Format(StringResources.Strings.qZdWvqGMnV(54454), row["NoEmpleado"]));
+                            deduccionesEmpleado = dtRecibosXMLDeducciones.Select(string.Format(StringResources.Strings.Get(54454), row["NoEmpleado"]));
                         }
                         XmlNode nodoDeduccionesXML = archivoXML_4_0.SelectSingleNode("/*/*/*/*[local-name()='Deducciones']");
                         tipoDeduccionISR = "";
                         XmlElement nodoDeduccion;
                         foreach (DataRow rowDeduccion in deduccionesEmpleado)
                         {
-                            nodoDeduccion = archivoXML_4_0.CreateElement("nomina12", StringResources.Strings.qZdWvqGMnV(54748), "http://www.sat.gob.mx/nomina12");
-                            nodoDeduccion.SetAttribute("TipoDeduccion", string.Format(StringResources.Strings.qZdWvqGMnV(7428), rowDeduccion["TipoDeduccion"]));
-                            nodoDeduccion.SetAttribute("Clave", string.Format(StringResources.Strings.qZdWvqGMnV(7428), rowDeduccion["Clave"]));
-                            nodoDeduccion.SetAttribute("Concepto", string.Format(StringResources.Strings.qZdWvqGMnV(7428), rowDeduccion["Concepto"]));
-                            nodoDeduccion.SetAttribute("Importe", string.Format(StringResources.Strings.qZdWvqGMnV(7428), rowDeduccion["Importe"]));
+                            nodoDeduccion = archivoXML_4_0.CreateElement("nomina12", StringResources.Strings.Get(54748), "http://www.sat.gob.mx/nomina12");
+                            nodoDeduccion.SetAttribute("TipoDeduccion", string.Format(StringResources.Strings.Get(7428), rowDeduccion["TipoDeduccion"]));
+                            nodoDeduccion.SetAttribute("Clave", string.Format(StringResources.Strings.Get(7428), rowDeduccion["Clave"]));
+                            nodoDeduccion.SetAttribute("Concepto", string.Format(StringResources.Strings.Get(7428), rowDeduccion["Concepto"]));
+                            nodoDeduccion.SetAttribute("Importe", string.Format(StringResources.Strings.Get(7428), rowDeduccion["Importe"]));
                             nodoDeduccionesXML.AppendChild(nodoDeduccion);
-                            if (rowDeduccion["TipoDeduccion"].Equals(StringResources.Strings.qZdWvqGMnV(54800)))
+                            if (rowDeduccion["TipoDeduccion"].Equals(StringResources.Strings.Get(54800)))
                             {
                                 if (Convert.ToDouble(rowDeduccion["Importe"]) > 0)
                                 {
                                     total_isr += Convert.ToDouble(rowDeduccion["Importe"]);
                                 }
                                 tieneISR = true;
-                                tipoDeduccionISR = StringResources.Strings.qZdWvqGMnV(54800);
+                                tipoDeduccionISR = StringResources.Strings.Get(54800);
                             }
                         }
                     }

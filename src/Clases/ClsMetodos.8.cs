@@ -100,9 +100,9 @@ namespace Generar_XML_de_Nomina.Clases
                     XmlNodeList Receptor = doc.SelectNodes("/*[local-name()='Comprobante']/*[name()='cfdi:Receptor']");
                     XmlNodeList Conceptos = doc.SelectNodes("/*[local-name()='Comprobante']/*[name()='cfdi:Conceptos']/*[name()='cfdi:Concepto']");
                     XmlNodeList Otros = doc.SelectNodes("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']");
-                    XmlNodeList datosExpedicion = doc.SelectNodes(StringResources.Strings.qZdWvqGMnV(50758));
+                    XmlNodeList datosExpedicion = doc.SelectNodes(StringResources.Strings.Get(50758));
                     XmlNodeList emisorEntidadSNCF = doc.SelectNodes("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']/*[name()='nomina12:Emisor']/*[name()='nomina12:EntidadSNCF']");
-                    XmlNodeList receptorNomina = doc.SelectNodes(StringResources.Strings.qZdWvqGMnV(51292));
+                    XmlNodeList receptorNomina = doc.SelectNodes(StringResources.Strings.Get(51292));
                     XmlNodeList Percepciones = doc.SelectNodes("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']/*[name()='nomina12:Percepciones']");
                     XmlNodeList Deducciones = doc.SelectNodes("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']/*[name()='nomina12:Deducciones']");
 
@@ -190,9 +190,9 @@ namespace Generar_XML_de_Nomina.Clases
                         {
                             nodo.Attributes["UsoCFDI"].Value = dR["UsoCFDI"].ToString();
                         }
-                        if (nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53318)] != null && nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53318)].Value != null)
+                        if (nodo.Attributes[StringResources.Strings.Get(53318)] != null && nodo.Attributes[StringResources.Strings.Get(53318)].Value != null)
                         {
-                            nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53318)].Value = dR[StringResources.Strings.qZdWvqGMnV(53318)].ToString();
+                            nodo.Attributes[StringResources.Strings.Get(53318)].Value = dR[StringResources.Strings.Get(53318)].ToString();
                         }
                     }
 
@@ -230,20 +230,20 @@ namespace Generar_XML_de_Nomina.Clases
 
                     foreach (XmlNode nodo in Otros)
                     {
-                        if (nodo.Attributes[StringResources.Strings.qZdWvqGMnV(9302)] != null && nodo.Attributes[StringResources.Strings.qZdWvqGMnV(9302)].Value != null)
+                        if (nodo.Attributes[StringResources.Strings.Get(9302)] != null && nodo.Attributes[StringResources.Strings.Get(9302)].Value != null)
                         {
-                            string strPrimerImporte = String.Format("{0:0.00}", dR[StringResources.Strings.qZdWvqGMnV(9302)]);
-                            nodo.Attributes[StringResources.Strings.qZdWvqGMnV(9302)].Value = strPrimerImporte;
+                            string strPrimerImporte = String.Format("{0:0.00}", dR[StringResources.Strings.Get(9302)]);
+                            nodo.Attributes[StringResources.Strings.Get(9302)].Value = strPrimerImporte;
                         }
-                        if (nodo.Attributes[StringResources.Strings.qZdWvqGMnV(9184)] != null && nodo.Attributes[StringResources.Strings.qZdWvqGMnV(9184)].Value != null)
+                        if (nodo.Attributes[StringResources.Strings.Get(9184)] != null && nodo.Attributes[StringResources.Strings.Get(9184)].Value != null)
                         {
-                            string strSegundoImporte = String.Format("{0:0.00}", dR[StringResources.Strings.qZdWvqGMnV(9184)]);
-                            nodo.Attributes[StringResources.Strings.qZdWvqGMnV(9184)].Value = strSegundoImporte;
+                            string strSegundoImporte = String.Format("{0:0.00}", dR[StringResources.Strings.Get(9184)]);
+                            nodo.Attributes[StringResources.Strings.Get(9184)].Value = strSegundoImporte;
                             decTGN = Convert.ToDouble(strSegundoImporte);
                         }
-                        if (nodo.Attributes[StringResources.Strings.qZdWvqGMnV(9082)] != null && nodo.Attributes[StringResources.Strings.qZdWvqGMnV(9082)].Value != null)
+                        if (nodo.Attributes[StringResources.Strings.Get(9082)] != null && nodo.Attributes[StringResources.Strings.Get(9082)].Value != null)
                         {
-                            nodo.Attributes[StringResources.Strings.qZdWvqGMnV(9082)].Value = dR[StringResources.Strings.qZdWvqGMnV(9082)].ToString() + StringResources.Strings.qZdWvqGMnV(56352);
+                            nodo.Attributes[StringResources.Strings.Get(9082)].Value = dR[StringResources.Strings.Get(9082)].ToString() + StringResources.Strings.Get(56352);
                         }
                         if (nodo.Attributes["FechaFinal"] != null && nodo.Attributes["FechaFinal"].Value != null)
                         {
@@ -281,70 +281,70 @@ namespace Generar_XML_de_Nomina.Clases
 
                     foreach (XmlNode nodo in receptorNomina)
                     {
-                        if (nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53662)] != null && nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53662)].Value != null)
+                        if (nodo.Attributes[StringResources.Strings.Get(53662)] != null && nodo.Attributes[StringResources.Strings.Get(53662)].Value != null)
                         {
-                            nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53662)].Value = dR[StringResources.Strings.qZdWvqGMnV(53662)].ToString();
+                            nodo.Attributes[StringResources.Strings.Get(53662)].Value = dR[StringResources.Strings.Get(53662)].ToString();
                         }
-                        if (nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53776)] != null && nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53776)].Value != null)
+                        if (nodo.Attributes[StringResources.Strings.Get(53776)] != null && nodo.Attributes[StringResources.Strings.Get(53776)].Value != null)
                         {
-                            nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53776)].Value = dR[StringResources.Strings.qZdWvqGMnV(53776)].ToString();
+                            nodo.Attributes[StringResources.Strings.Get(53776)].Value = dR[StringResources.Strings.Get(53776)].ToString();
                         }
-                        if (nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53884)] != null && nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53884)].Value != null)
+                        if (nodo.Attributes[StringResources.Strings.Get(53884)] != null && nodo.Attributes[StringResources.Strings.Get(53884)].Value != null)
                         {
-                            nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53884)].Value = dR[StringResources.Strings.qZdWvqGMnV(53884)].ToString();
+                            nodo.Attributes[StringResources.Strings.Get(53884)].Value = dR[StringResources.Strings.Get(53884)].ToString();
                         }
-                        if (nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53910)] != null && nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53910)].Value != null)
+                        if (nodo.Attributes[StringResources.Strings.Get(53910)] != null && nodo.Attributes[StringResources.Strings.Get(53910)].Value != null)
                         {
-                            nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53910)].Value = dR[StringResources.Strings.qZdWvqGMnV(53910)].ToString();
+                            nodo.Attributes[StringResources.Strings.Get(53910)].Value = dR[StringResources.Strings.Get(53910)].ToString();
                         }
-                        if (nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53962)] != null && nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53962)].Value != null)
+                        if (nodo.Attributes[StringResources.Strings.Get(53962)] != null && nodo.Attributes[StringResources.Strings.Get(53962)].Value != null)
                         {
-                            if (dR[StringResources.Strings.qZdWvqGMnV(53962)].ToString().ToUpper().Equals("PATRONAL"))
+                            if (dR[StringResources.Strings.Get(53962)].ToString().ToUpper().Equals("PATRONAL"))
                             {
-                                nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53962)].Value = StringResources.Strings.qZdWvqGMnV(56726);
+                                nodo.Attributes[StringResources.Strings.Get(53962)].Value = StringResources.Strings.Get(56726);
                             }
                             else
                             {
-                                nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53962)].Value = StringResources.Strings.qZdWvqGMnV(53992);
+                                nodo.Attributes[StringResources.Strings.Get(53962)].Value = StringResources.Strings.Get(53992);
                             }
                         }
-                        if (nodo.Attributes[StringResources.Strings.qZdWvqGMnV(54008)] != null && nodo.Attributes[StringResources.Strings.qZdWvqGMnV(54008)].Value != null)
+                        if (nodo.Attributes[StringResources.Strings.Get(54008)] != null && nodo.Attributes[StringResources.Strings.Get(54008)].Value != null)
                         {
-                            nodo.Attributes[StringResources.Strings.qZdWvqGMnV(54008)].Value = dR[StringResources.Strings.qZdWvqGMnV(54008)].ToString();
+                            nodo.Attributes[StringResources.Strings.Get(54008)].Value = dR[StringResources.Strings.Get(54008)].ToString();
                         }
                         if (nodo.Attributes["NumEmpleado"] != null && nodo.Attributes["NumEmpleado"].Value != null)
                         {
                             nodo.Attributes["NumEmpleado"].Value = dR["NumEmpleado"].ToString();
                             strnombreReceptor = dR["NumEmpleado"].ToString();
                         }
-                        if (nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53688)] != null && nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53688)].Value != null)
+                        if (nodo.Attributes[StringResources.Strings.Get(53688)] != null && nodo.Attributes[StringResources.Strings.Get(53688)].Value != null)
                         {
-                            string strImporteReceptor = String.Format("{0:0.00}", dR[StringResources.Strings.qZdWvqGMnV(53688)]);
-                            nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53688)].Value = strImporteReceptor;
+                            string strImporteReceptor = String.Format("{0:0.00}", dR[StringResources.Strings.Get(53688)]);
+                            nodo.Attributes[StringResources.Strings.Get(53688)].Value = strImporteReceptor;
                         }
-                        if (nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53812)] != null && nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53812)].Value != null)
+                        if (nodo.Attributes[StringResources.Strings.Get(53812)] != null && nodo.Attributes[StringResources.Strings.Get(53812)].Value != null)
                         {
-                            nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53812)].Value = dR[StringResources.Strings.qZdWvqGMnV(53812)].ToString();
+                            nodo.Attributes[StringResources.Strings.Get(53812)].Value = dR[StringResources.Strings.Get(53812)].ToString();
                         }
-                        if (nodo.Attributes[StringResources.Strings.qZdWvqGMnV(54036)] != null && nodo.Attributes[StringResources.Strings.qZdWvqGMnV(54036)].Value != null)
+                        if (nodo.Attributes[StringResources.Strings.Get(54036)] != null && nodo.Attributes[StringResources.Strings.Get(54036)].Value != null)
                         {
-                            nodo.Attributes[StringResources.Strings.qZdWvqGMnV(54036)].Value = dR[StringResources.Strings.qZdWvqGMnV(54060)].ToString();
+                            nodo.Attributes[StringResources.Strings.Get(54036)].Value = dR[StringResources.Strings.Get(54060)].ToString();
                         }
-                        if (nodo.Attributes[StringResources.Strings.qZdWvqGMnV(54084)] != null && nodo.Attributes[StringResources.Strings.qZdWvqGMnV(54084)].Value != null)
+                        if (nodo.Attributes[StringResources.Strings.Get(54084)] != null && nodo.Attributes[StringResources.Strings.Get(54084)].Value != null)
                         {
-                            nodo.Attributes[StringResources.Strings.qZdWvqGMnV(54084)].Value = Convert.ToDateTime(dR[StringResources.Strings.qZdWvqGMnV(54084)]).ToString("yyyy-MM-dd");
+                            nodo.Attributes[StringResources.Strings.Get(54084)].Value = Convert.ToDateTime(dR[StringResources.Strings.Get(54084)]).ToString("yyyy-MM-dd");
                         }
-                        if (nodo.Attributes[StringResources.Strings.qZdWvqGMnV(54130)] != null && nodo.Attributes[StringResources.Strings.qZdWvqGMnV(54130)].Value != null)
+                        if (nodo.Attributes[StringResources.Strings.Get(54130)] != null && nodo.Attributes[StringResources.Strings.Get(54130)].Value != null)
                         {
-                            nodo.Attributes[StringResources.Strings.qZdWvqGMnV(54130)].Value = dR[StringResources.Strings.qZdWvqGMnV(54130)].ToString();
+                            nodo.Attributes[StringResources.Strings.Get(54130)].Value = dR[StringResources.Strings.Get(54130)].ToString();
                         }
-                        if (nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53840)] != null && nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53840)].Value != null)
+                        if (nodo.Attributes[StringResources.Strings.Get(53840)] != null && nodo.Attributes[StringResources.Strings.Get(53840)].Value != null)
                         {
-                            nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53840)].Value = dR[StringResources.Strings.qZdWvqGMnV(53840)].ToString();
+                            nodo.Attributes[StringResources.Strings.Get(53840)].Value = dR[StringResources.Strings.Get(53840)].ToString();
                         }
-                        if (nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53856)] != null && nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53856)].Value != null)
+                        if (nodo.Attributes[StringResources.Strings.Get(53856)] != null && nodo.Attributes[StringResources.Strings.Get(53856)].Value != null)
                         {
-                            nodo.Attributes[StringResources.Strings.qZdWvqGMnV(53856)].Value = dR[StringResources.Strings.qZdWvqGMnV(53856)].ToString();
+                            nodo.Attributes[StringResources.Strings.Get(53856)].Value = dR[StringResources.Strings.Get(53856)].ToString();
                         }
                     }
 

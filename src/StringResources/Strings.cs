@@ -424,8 +424,5 @@ namespace StringResources
 
         // Devuelve la cadena del número indicado
         public static string Get(int id) => tabla[id];
-
-        // Segundo nombre de Get: devuelve la misma cadena
-        public static string qZdWvqGMnV(int id) => Get(id);
     }
 }
