@@ -25,7 +25,7 @@ namespace Generar_XML_de_Nomina
         private string rutaRecibosTimbrado;
         private DataTable dtRecibosNomina;
         private bool estatusError;
-        private string mensaejError;
+        private string mensajeError;
         FrmImportarCorreos importarCorreos;
         bool estatusImportarCorreo;
         string rutaPlantillaExcel;
@@ -42,7 +42,7 @@ namespace Generar_XML_de_Nomina
 
             rutaRecibosTimbrado = "";
             estatusError = false;
-            mensaejError = "";
+            mensajeError = "";
             estatusImportarCorreo = false;
             rutaPlantillaExcel = "";
         }
@@ -65,7 +65,7 @@ namespace Generar_XML_de_Nomina
 
         private void btnImportarRecibos_Click(object sender, EventArgs e)
         {
-            mensaejError = "";
+            mensajeError = "";
             estatusError = false;
             if (cbEmpresas.SelectedIndex > -1)
             {
@@ -84,7 +84,7 @@ namespace Generar_XML_de_Nomina
         private void btnAceptar_Click(object sender, EventArgs e)
         {
             string correoEmpresa = "";
-            mensaejError = "";
+            mensajeError = "";
             estatusError = false;
             if (dtRecibosNomina != null && dtRecibosNomina.Rows.Count > 0)
             {
@@ -109,14 +109,14 @@ namespace Generar_XML_de_Nomina
 
         private void btnImportarCorreos_Click(object sender, EventArgs e)
         {
-            mensaejError = "";
+            mensajeError = "";
             estatusError = false;
             IMPORT_Correos();
         }
 
         private void btnExportarInformacion_Click(object sender, EventArgs e)
         {
-            mensaejError = "";
+            mensajeError = "";
             estatusError = false;
             if (dgvRecibosNomina.Rows.Count > 0)
             {
@@ -130,7 +130,7 @@ namespace Generar_XML_de_Nomina
         private void btnGenerarPDF_Click(object sender, EventArgs e)
         {
             estatusError = false;
-            mensaejError = "";
+            mensajeError = "";
             if (dgvRecibosNomina.Rows.Count > 0)
             {
                 m_oWorkerGeneratePDF.RunWorkerAsync();
@@ -164,7 +164,7 @@ namespace Generar_XML_de_Nomina
             pbProceso.Invoke((MethodInvoker)(() => { pbProceso.Value = 0; }));
             if (estatusError)
             {
-                MessageBox.Show(Mensajes.mMensaje + mensaejError, Mensajes.mTituloAviso, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show(Mensajes.mMensaje + mensajeError, Mensajes.mTituloAviso, MessageBoxButtons.OK, MessageBoxIcon.Information);
             } else
             {
                 if (dtRecibosNomina != null && dtRecibosNomina.Rows.Count > 0)
@@ -205,7 +205,7 @@ namespace Generar_XML_de_Nomina
             pbProceso.Invoke((MethodInvoker)(() => { pbProceso.Value = 0; }));
             if (estatusError)
             {
-                MessageBox.Show(Mensajes.mMensaje + mensaejError, Mensajes.mTituloAviso, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show(Mensajes.mMensaje + mensajeError, Mensajes.mTituloAviso, MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
             else
             {
@@ -239,7 +239,7 @@ namespace Generar_XML_de_Nomina
             pbProceso.Invoke((MethodInvoker)(() => { pbProceso.Value = 0; }));
             if (estatusError)
             {
-                MessageBox.Show(Mensajes.mMensaje + mensaejError, Mensajes.mTituloAviso, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show(Mensajes.mMensaje + mensajeError, Mensajes.mTituloAviso, MessageBoxButtons.OK, MessageBoxIcon.Information);
             }           
         }
         //------------------------------------------------------------------
@@ -265,7 +265,7 @@ namespace Generar_XML_de_Nomina
             pbProceso.Invoke((MethodInvoker)(() => { pbProceso.Value = 0; }));
             if (estatusError)
             {
-                MessageBox.Show(Mensajes.mMensaje + mensaejError, Mensajes.mTituloAviso, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show(Mensajes.mMensaje + mensajeError, Mensajes.mTituloAviso, MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
             else
             {
@@ -304,7 +304,7 @@ namespace Generar_XML_de_Nomina
             pbProceso.Invoke((MethodInvoker)(() => { pbProceso.Value = 0; }));
             if (estatusError)
             {
-                MessageBox.Show(Mensajes.mMensaje + mensaejError, Mensajes.mTituloAviso, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show(Mensajes.mMensaje + mensajeError, Mensajes.mTituloAviso, MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
         }
 
@@ -316,12 +316,12 @@ namespace Generar_XML_de_Nomina
                 dtRecibosNomina = metodos.IMPORT_Recibos(rutaRecibosTimbrado, pbProceso);
                 if (metodos.estatusError)
                 {
-                    mensaejError = metodos.mensajeError;
+                    mensajeError = metodos.mensajeError;
                     estatusError = true;
                 }
             } catch (Exception ex)
             {
-                mensaejError = ex.Message;
+                mensajeError = ex.Message;
                 estatusError = true; 
             }
         }
@@ -354,14 +354,14 @@ namespace Generar_XML_de_Nomina
             {
                 if (metodos.SELECT_ExcelCorreos(rutaPlantillaExcel, pbProceso))
                 {
-                    mensaejError = metodos.mensajeError;
+                    mensajeError = metodos.mensajeError;
                     estatusError = true;
                 }
             }
             catch (Exception ex)
             {
                 estatusError = true;
-                mensaejError = ex.Message;
+                mensajeError = ex.Message;
             }
         }
 
@@ -401,7 +401,7 @@ namespace Generar_XML_de_Nomina
             } catch (Exception ex)
             {
                 estatusError = true;
-                mensaejError = ex.Message;
+                mensajeError = ex.Message;
             }
         }
 

@@ -94,7 +94,7 @@ namespace Generar_XML_de_Nomina.Clases
                     newXmlDoc = new XmlDocument();
                     newXmlDoc.Load(rutaArchivoFinal); 
 
-                    XmlNodeList NodeCdfi = newXmlDoc.SelectNodes(StringResources.Strings.Get(50234));
+                    XmlNodeList NodeCfdi = newXmlDoc.SelectNodes(StringResources.Strings.Get(50234));
                     XmlNodeList NodeEmisor = newXmlDoc.SelectNodes(StringResources.Strings.Get(50298));
                     XmlNodeList NodeReceptor = newXmlDoc.SelectNodes(StringResources.Strings.Get(14950));
                     XmlNodeList NodeConceptos = newXmlDoc.SelectNodes(StringResources.Strings.Get(50410));
@@ -109,7 +109,7 @@ namespace Generar_XML_de_Nomina.Clases
 
                     XmlNodeList NodeListComplementoDeducciones = newXmlDoc.SelectNodes(StringResources.Strings.Get(52564));
                     
-                    foreach (XmlNode nodo in NodeCdfi)
+                    foreach (XmlNode nodo in NodeCfdi)
                     {
                         if (nodo.Attributes[StringResources.Strings.Get(52942)] != null && nodo.Attributes[StringResources.Strings.Get(52942)].Value != null)
                         {

@@ -27,7 +27,7 @@ namespace Generar_XML_de_Nomina.Clases
             String nombreArchivo = "";
             String rutaCompletaNombreArchivoDestino = "";
             int noArchivo = 0;
-            String tipoHoras = "";
+            String tipoDeduccionISR = "";
 
             dtErrores = new DataTable();
 
@@ -845,7 +845,7 @@ namespace Generar_XML_de_Nomina.Clases
                         }
 
                         XmlNode nodoDeducciones = xmlDoc.SelectSingleNode("/*[local-name()='Comprobante']/*[name()='cfdi:Complemento']/*[name()='nomina12:Nomina']/*[name()='nomina12:Deducciones']");
-                        tipoHoras = "";
+                        tipoDeduccionISR = "";
                         XmlElement deduccion;
 
                         if (deducciones.Length == 0)
@@ -881,7 +881,7 @@ namespace Generar_XML_de_Nomina.Clases
                                     }
 
                                     tienePercepciones = true;
-                                    tipoHoras = StringResources.Strings.Get(54800);
+                                    tipoDeduccionISR = StringResources.Strings.Get(54800);
                                 }
                             }
                         }
@@ -896,7 +896,7 @@ namespace Generar_XML_de_Nomina.Clases
                     
                     xmlDoc.Save(rutaCompletaNombreArchivoDestino);
 
-                    QuitarAtributo(rutaCompletaNombreArchivoDestino, noArchivo.ToString(), StringResources.Strings.Get(54810), tipoHoras, false, false, totalPercepcionesEncontradoCero, totalPercepcionesGEncontradoCero, false);
+                    QuitarAtributo(rutaCompletaNombreArchivoDestino, noArchivo.ToString(), StringResources.Strings.Get(54810), tipoDeduccionISR, false, false, totalPercepcionesEncontradoCero, totalPercepcionesGEncontradoCero, false);
 
                     //Validación de consistencia de los datos
                     vlrTXmlTotalPercep = vlrTXmlTotalPercepGravados + vlrTXmlTotalPercepExentos;

@@ -141,7 +141,7 @@ namespace Generar_XML_de_Nomina.Clases
 
         public bool SEND_Correo(string servidor, int puerto, bool seguridad, string correo, string password, string pathImagen, string correoParaEmpresa, string copia, string asunto, string prioridad, string mensaje, DataRow[] drRecibosEmpleado, string opcion,bool copiaValida)
         {
-            bool x = false;
+            bool errorCorreo = false;
             try
             {
                 using SmtpClient SmtpServer = new SmtpClient();
@@ -231,9 +231,9 @@ namespace Generar_XML_de_Nomina.Clases
             catch (Exception ex)
             {
                 mensajeError = ex.Message;
-                x = true;
+                errorCorreo = true;
             }
-            return x;
+            return errorCorreo;
         }
 
         public bool GENERATE_PDF(DataRow[] recibosNomina)
