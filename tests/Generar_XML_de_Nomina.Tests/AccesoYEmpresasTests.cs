@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Generar_XML_de_Nomina.Tests
 {
-    // J8 (config.ini) and J14 (the FoxPro company catalogue).
+    // The access settings in config.ini and the FoxPro company catalogue.
     [Collection("Servidor")]
     public class AccesoYEmpresasTests
     {

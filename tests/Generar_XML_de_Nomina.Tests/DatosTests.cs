@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Generar_XML_de_Nomina.Tests
 {
-    // The data jobs of ClsMetodos (J8 to J13, J15, J16, J21, J22), called as the program's screens call them.
+    // The data jobs of ClsMetodos, called as the program's screens call them.
     [Collection("Servidor")]
     public class DatosTests
     {

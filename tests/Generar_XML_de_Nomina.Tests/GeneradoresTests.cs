@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Generar_XML_de_Nomina.Tests
 {
-    // J17 to J20: the four payroll XML generators write one file per employee from the database's rows.
+    // The four payroll XML generators write one file per employee from the database's rows.
     [Collection("Servidor")]
     public class GeneradoresTests : IDisposable
     {

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Generar_XML_de_Nomina.Tests
 {
-    // The screen "Envío de recibos de nómina" (J1 to J7), driven through its own handlers.
+    // The screen "Envío de recibos de nómina", driven through its own handlers.
     [Collection("Servidor")]
     public class PantallaTests : IDisposable
     {
