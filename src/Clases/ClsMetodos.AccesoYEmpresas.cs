@@ -320,9 +320,7 @@ namespace Generar_XML_de_Nomina.Clases
             con = new SqlConnection();
             SELECT_AccesoA();
             con = SELECT_ConexionSQL(password, usuario, base_datos, servidor);
-            string formatoFecha = "";
-
-            formatoFecha = getSelectQueryString("PAR_USUARIOS", "FORMATO_FECHA", @"NOMBRE_USUARIO = 'ADMON'", con);
+            string formatoFecha = getSelectQueryString("PAR_USUARIOS", "FORMATO_FECHA", @"NOMBRE_USUARIO = 'ADMON'", con);
 
             // SQL_SHORT_MDY,SQL_SHORT_DMY,SQL_SHORT_YMD,SQL_LONG_MDY,SQL_LONG_DMY,SQL_LONG_YMD 
 

@@ -336,7 +336,7 @@ namespace Generar_XML_de_Nomina.Clases
         private void Tabla_dtErrores()
         {
             estatusError = false;
-            DataColumn column = new DataColumn();
+            DataColumn column;
 
             try
             {

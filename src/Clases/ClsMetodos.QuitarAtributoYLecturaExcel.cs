@@ -178,8 +178,7 @@ namespace Generar_XML_de_Nomina.Clases
                 //Carga el excel en una tabla
                 using ExcelPackage package = new ExcelPackage(fileInfo);
 
-                ExcelWorksheet worksheet = null;
-                worksheet = package.Workbook.Worksheets[pestaña];
+                ExcelWorksheet worksheet = package.Workbook.Worksheets[pestaña];
 
                 //Validar si Excel tiene la pestaña a buscar
                 if (worksheet != null)

@@ -169,14 +169,14 @@ namespace Generar_XML_de_Nomina.Clases
                         mail.To.Add(correoParaEmpresa);
                     }
 
-                    if (File.Exists(dr["XML_NOMINA"].ToString() + "" + ".xml"))
+                    if (File.Exists(dr["XML_NOMINA"].ToString() + ".xml"))
                     {
-                        attachment = new Attachment(dr["XML_NOMINA"].ToString() + "" + ".xml");
+                        attachment = new Attachment(dr["XML_NOMINA"].ToString() + ".xml");
                         mail.Attachments.Add(attachment);
                     }
-                    if (File.Exists(dr["PDF_COMPLETO"].ToString() + "" + ".pdf"))
+                    if (File.Exists(dr["PDF_COMPLETO"].ToString() + ".pdf"))
                     {
-                        attachment = new Attachment(dr["PDF_COMPLETO"].ToString() + "" + ".pdf");
+                        attachment = new Attachment(dr["PDF_COMPLETO"].ToString() + ".pdf");
                         mail.Attachments.Add(attachment);
                     }
                     mail.Subject = asunto;
@@ -298,7 +298,7 @@ namespace Generar_XML_de_Nomina.Clases
                 string Nombre = "";
                 string Ruta_Recibo_PDF = "";
                 string Ruta_Recibo_XML = "";
-                cantidadRecibos = (listaArchivos.ToList()).Count();
+                cantidadRecibos = listaArchivos.Count();
                 int contar = 0;
                 pbProceso.Invoke(new MethodInvoker(delegate
                 {
